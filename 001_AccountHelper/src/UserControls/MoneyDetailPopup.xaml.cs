@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using AccountHelper.Model;
 using AccountHelper.Common;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Phone.Tasks;
 using AccountHelper.ViewModel;
 using AccountHelper.Languages;

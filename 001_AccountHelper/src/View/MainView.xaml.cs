@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using AccountHelper.View;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using AccountHelper.ViewModel;
 using AccountHelper.Common;
 using AccountHelper.Model;

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using AccountHelper.Languages;
 
 namespace AccountHelper.View

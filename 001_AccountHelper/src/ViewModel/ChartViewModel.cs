@@ -2,8 +2,8 @@ namespace AccountHelper.ViewModel
 {
     #region
 
-    using MvvmLight;
-    using MvvmLight.Command;
+    using GalaSoft.MvvmLight;
+    using GalaSoft.MvvmLight.Command;
     using Visiblox.Charts;
     using AccountHelper.Model;
     using AccountHelper.Common;

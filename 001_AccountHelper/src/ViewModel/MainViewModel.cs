@@ -2,12 +2,12 @@ namespace AccountHelper.ViewModel
 {
     #region
 
-    using MvvmLight;
-    using MvvmLight.Command;
+    using GalaSoft.MvvmLight;
+    using GalaSoft.MvvmLight.Command;
     using Microsoft.Phone.Tasks;
     using System.Collections.ObjectModel;
     using System;
-    using MvvmLight.Messaging;
+    using GalaSoft.MvvmLight.Messaging;
     using AccountHelper.Languages;
     using AccountHelper.Common;
     using AccountHelper.Model;

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using AccountHelper.Model;
 using AccountHelper.Common;
-using MvvmLight.Command;
+using GalaSoft.MvvmLight.Command;
 using System.Windows;
-using MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Messaging;
 using AccountHelper.Languages;
 
 namespace AccountHelper.ViewModel
@@ -12,7 +12,7 @@ namespace AccountHelper.ViewModel
     /// <summary>
     /// 新费用/新收入 ViewModel
     /// </summary>
-    public class NewChargeViewModel : MvvmLight.ViewModelBase
+    public class NewChargeViewModel : GalaSoft.MvvmLight.ViewModelBase
     {
         private string chargeTitle;
 

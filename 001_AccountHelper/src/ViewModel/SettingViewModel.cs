@@ -9,7 +9,7 @@ using AccountHelper.Languages;
 
 namespace AccountHelper.ViewModel
 {
-    public class SettingViewModel : MvvmLight.ViewModelBase
+    public class SettingViewModel : GalaSoft.MvvmLight.ViewModelBase
     {
         // 用户设置
         private UserSettings _userDataSettings;

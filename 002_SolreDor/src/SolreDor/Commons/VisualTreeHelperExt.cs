@@ -141,7 +141,7 @@ namespace SolreDor.Commons
         /// Walks upward from sender, skipping sender itself, and returns the nearest ancestor
         /// assignable to T, or null once the chain leaves FrameworkElements.
         /// </summary>
-        public static T GetParent<T>(object sender) where T : class
+        public static T GetParent<T>(this object sender) where T : class
         {
             FrameworkElement parent = sender as FrameworkElement;
 

@@ -1,11 +1,9 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.Xml.Serialization;
 using SolreDor.Commons.Serialization;
-using System.Windows.Browser;
 
 
 namespace SolreDor.Tango

@@ -1,0 +1,30 @@
+using System.IO.IsolatedStorage;
+using System.Windows;
+using PhoneHost;
+using Xunit;
+
+// The stand-in is one phone: the tests take turns on it.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace PhoneApps.Tests
+{
+    /// <summary>A fresh phone for each test: empty isolated storage and no app running.</summary>
+    internal static class TestPhone
+    {
+        public static void Wipe()
+        {
+            StandIn.Reset();
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                foreach (var f in store.GetFileNames("*")) store.DeleteFile(f);
+            }
+        }
+
+        /// <summary>Starts the app on a fresh phone through the host, as `dotnet run --project stubs/PhoneHost -- APP` does.</summary>
+        public static Host Start(string app)
+        {
+            Wipe();
+            return Host.Start(app);
+        }
+    }
+}
