@@ -363,6 +363,7 @@ namespace System.Windows.Controls.Primitives
         }
     }
 
+    [Markup.ContentProperty("Child")]
     public class Popup : FrameworkElement
     {
         public static readonly DependencyProperty IsOpenProperty = DependencyProperty.Register("IsOpen", typeof(bool), typeof(Popup), new PropertyMetadata(OnIsOpenChanged));

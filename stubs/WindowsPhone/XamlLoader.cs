@@ -188,7 +188,8 @@ namespace System.Windows.Xaml
                 if (name != null)
                 {
                     ctx.Scope.Register(name, o);
-                    if (fe != null) fe.Name = name;
+                    var nameProperty = o.GetType().GetProperty("Name");
+                    if (nameProperty != null && nameProperty.PropertyType == typeof(string) && nameProperty.GetSetMethod() != null) nameProperty.SetValue(o, name, null);
                 }
                 foreach (var a in el.Attributes())
                 {
