@@ -34,7 +34,7 @@ namespace AccountHelper.Common
 
             num = Math.Round(Math.Abs(num), 2);
             // Example: 1234.5 becomes "123450", six digits.
-            str4 = ((long)(num * 100)).ToString();
+            str4 = ((long)Math.Round(num * 100)).ToString();
             int j = str4.Length;
 
             if (j > 15)
