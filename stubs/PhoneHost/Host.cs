@@ -6,7 +6,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.IO;
 using System.Reflection;
+using System.Runtime.Loader;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -37,7 +39,7 @@ namespace PhoneHost
         {
             StandIn.Reset();
             var host = new Host();
-            var asm = Assembly.Load(appName);
+            var asm = new AppLoadContext().LoadFromAssemblyName(new AssemblyName(appName));
             StandIn.Guard(() =>
             {
                 var appType = asm.GetTypes().First(t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract);
@@ -85,6 +87,23 @@ namespace PhoneHost
                 return "> " + line + "\n" + (error == null ? "" : "! " + error + "\n") + Events() + "app closed\n";
             }
             return "> " + line + "\n" + (error == null ? "" : "! " + error + "\n") + (cmd == "layout" && error == null ? LayoutOf(parts[1]) : Screen());
+        }
+
+        /// <summary>
+        /// Each start loads the app and its own libraries afresh, as a new process would (their statics
+        /// start empty); the platform stand-in is shared.
+        /// </summary>
+        class AppLoadContext : AssemblyLoadContext
+        {
+            static readonly string[] Shared = { "WindowsPhone", "MemoryDiagnostics", "StbImageSharp" };
+
+            protected override Assembly Load(AssemblyName name)
+            {
+                if (Shared.Contains(name.Name)) return null;
+                var dir = AppContext.BaseDirectory;
+                var path = string.IsNullOrEmpty(name.CultureName) ? Path.Combine(dir, name.Name + ".dll") : Path.Combine(dir, name.CultureName, name.Name + ".dll");
+                return File.Exists(path) ? LoadFromAssemblyPath(path) : null;
+            }
         }
 
         class HostException : Exception { public HostException(string m) : base(m) { } }

@@ -214,7 +214,7 @@ namespace Microsoft.Phone.Controls
             if (i >= 0)
             {
                 var name = path.Substring(0, i);
-                asm = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == name) ?? System.Reflection.Assembly.Load(name);
+                asm = System.Windows.Xaml.XamlLoader.LoadAssembly(name);
                 path = path.Substring(i + ";component/".Length);
             }
             var doc = System.Windows.Xaml.XamlLoader.Document(asm, path);

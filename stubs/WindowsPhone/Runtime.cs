@@ -143,6 +143,7 @@ namespace System.Windows
             Application.Current = null;
             TakeReports();
             Input.Touch.Reset();
+            Xaml.XamlLoader.Reset();
             System.IO.IsolatedStorage.IsolatedStorageSettings.Reset();
             Media.CompositionTarget.ResetHandlers();
         }

@@ -56,6 +56,8 @@ namespace System.Windows
         internal void OnInheritedChanged()
         {
             var fe = this as FrameworkElement;
+            BindingExpression own;
+            if (fe != null && fe.bindings.TryGetValue(FrameworkElement.DataContextProperty, out own)) { own.Refresh(); return; }
             if (fe != null && fe.HasLocalValue(FrameworkElement.DataContextProperty)) return;
             RaiseInheritedChanged(FrameworkElement.DataContextProperty, null, GetValue(FrameworkElement.DataContextProperty));
             foreach (var c in new List<UIElement>(VisualChildren)) c.OnInheritedChanged();

@@ -7,6 +7,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Loader;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Markup;
@@ -66,7 +67,7 @@ namespace System.Windows.Xaml
             {
                 var name = s.Substring(0, i);
                 s = s.Substring(i + ";component/".Length);
-                asm = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => string.Equals(a.GetName().Name, name, StringComparison.OrdinalIgnoreCase)) ?? Assembly.Load(name);
+                asm = LoadAssembly(name);
             }
             else asm = Application.Current == null ? Assembly.GetEntryAssembly() : Application.Current.GetType().Assembly;
             var doc = Document(asm, s);
@@ -485,17 +486,17 @@ namespace System.Windows.Xaml
             if (!ns.StartsWith("clr-namespace:")) return null;
             var parts = ns.Substring("clr-namespace:".Length).Split(';');
             string full = parts[0] + "." + name.LocalName;
-            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (var a in AppAssemblies())
             {
                 var t = a.GetType(full);
                 if (t != null) return t;
             }
-            foreach (var a in AppDomain.CurrentDomain.GetAssemblies().ToList())
+            foreach (var a in AppAssemblies())
             {
                 foreach (var r in a.GetReferencedAssemblies())
                 {
                     Assembly loaded;
-                    try { loaded = Assembly.Load(r); } catch (Exception) { continue; }
+                    try { loaded = LoadAssembly(r.Name); } catch (Exception) { continue; }
                     var t = loaded.GetType(full);
                     if (t != null) return t;
                 }
@@ -503,9 +504,33 @@ namespace System.Windows.Xaml
             var asmPart = parts.FirstOrDefault(p => p.StartsWith("assembly="));
             if (asmPart != null)
             {
-                try { var t = Assembly.Load(asmPart.Substring(9)).GetType(full); if (t != null) return t; } catch (Exception) { }
+                try { var t = LoadAssembly(asmPart.Substring(9)).GetType(full); if (t != null) return t; } catch (Exception) { }
             }
             return null;
+        }
+
+        /// <summary>The assemblies the running app sees: those of its own load context first, then the shared ones.</summary>
+        internal static List<Assembly> AppAssemblies()
+        {
+            var ctx = Application.Current == null ? null : AssemblyLoadContext.GetLoadContext(Application.Current.GetType().Assembly);
+            var list = ctx == null || ctx == AssemblyLoadContext.Default ? new List<Assembly>() : ctx.Assemblies.ToList();
+            list.AddRange(AssemblyLoadContext.Default.Assemblies);
+            return list;
+        }
+
+        internal static Assembly LoadAssembly(string name)
+        {
+            var found = AppAssemblies().FirstOrDefault(a => string.Equals(a.GetName().Name, name, StringComparison.OrdinalIgnoreCase));
+            if (found != null) return found;
+            var ctx = Application.Current == null ? null : AssemblyLoadContext.GetLoadContext(Application.Current.GetType().Assembly);
+            return ctx != null ? ctx.LoadFromAssemblyName(new AssemblyName(name)) : Assembly.Load(name);
+        }
+
+        /// <summary>Forgets the types and themes of the previous app (a new start).</summary>
+        internal static void Reset()
+        {
+            lock (typeCache) typeCache.Clear();
+            lock (genericThemes) genericThemes.Clear();
         }
 
         /// <summary>Converts a XAML string or a bound value to a property's type.</summary>

@@ -64,9 +64,9 @@ namespace AccountHelper.View
             //判断是否是新建数据返回
             if (null != MvvmViewModelLocator.Instance.NewChargeVM.money)
             {
-                // The money reference is never cleared, so once any entry is saved this runs on
-                // every return to this page.
+                // 追加后清除，以免之后每次返回本页时重复追加同一条记录
                 MvvmViewModelLocator.Instance.MainVM.AppendToChargeCommand.Execute(null);
+                MvvmViewModelLocator.Instance.NewChargeVM.money = null;
             }
             base.OnNavigatedTo(e);
         }
