@@ -1,3 +1,5 @@
+using System;
+using System.Collections.ObjectModel;
 using System.Windows;
 using Microsoft.Phone.Controls;
 
@@ -8,6 +10,7 @@ namespace SolreDor.Example
         public MainPage()
         {
             InitializeComponent();
+            pngSequenceControl.PngList = new ObservableCollection<string> { "/Frames/frame0.png", "/Frames/frame1.png", "/Frames/frame2.png" };
         }
 
         private void PreviousButton_Click(object sender, RoutedEventArgs e)
@@ -24,6 +27,26 @@ namespace SolreDor.Example
             {
                 viewStack.SelectedIndex += 1;
             }
+        }
+
+        private void SecondPageButton_Click(object sender, RoutedEventArgs e)
+        {
+            NavigationService.Navigate(new Uri("/SecondPage.xaml", UriKind.Relative));
+        }
+
+        private void StartButton_Click(object sender, RoutedEventArgs e)
+        {
+            pngSequenceControl.Start();
+        }
+
+        private void StopButton_Click(object sender, RoutedEventArgs e)
+        {
+            pngSequenceControl.Stop();
+        }
+
+        private void PngSequenceControl_AnimationEnded(object sender, EventArgs e)
+        {
+            ((ExampleViewModel)DataContext).LastCommand = "animation ended";
         }
     }
 }

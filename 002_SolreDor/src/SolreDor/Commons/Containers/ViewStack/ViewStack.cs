@@ -244,7 +244,7 @@ namespace SolreDor.Commons.Containers.ViewStack
         {
             // An interrupted hide never raises Completed, so this step applies its end state by
             // hand: the old view is collapsed and the current one shown.
-            if ( ( currentHideEffect != null ) && ( ClockState.Stopped != currentHideEffect.GetCurrentState() ) )
+            if ( ( currentHideEffect != null ) && ( ClockState.Active == currentHideEffect.GetCurrentState() ) )
             {
                 currentHideEffect.Stop();
                 Children[previouslySelected].Visibility = Visibility.Collapsed;

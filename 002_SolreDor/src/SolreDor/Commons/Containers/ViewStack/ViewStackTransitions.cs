@@ -10,7 +10,7 @@ namespace SolreDor.Commons.Containers.ViewStack {
 	public class ViewStackTransitions : DependencyObject {
 
 		public static readonly DependencyProperty ShowEffectProperty = DependencyProperty.Register(
-			"ShowEffect", typeof(Storyboard), typeof(ViewStackTransitions), new PropertyMetadata(null));
+			"ShowEffect", typeof(Storyboard), typeof(ViewStackTransitions), new PropertyMetadata(null, ShowEffectChanged));
 
 		public static readonly DependencyProperty HideEffectProperty = DependencyProperty.Register(
 			"HideEffect", typeof(Storyboard), typeof(ViewStackTransitions), new PropertyMetadata(null));
