@@ -91,11 +91,12 @@ namespace PhoneHost
 
         /// <summary>
         /// Each start loads the app and its own libraries afresh, as a new process would (their statics
-        /// start empty); the platform stand-in is shared.
+        /// start empty). Shared are the platform stand-in, and the SolreDor library and its example,
+        /// whose tests reach into their controls.
         /// </summary>
         class AppLoadContext : AssemblyLoadContext
         {
-            static readonly string[] Shared = { "WindowsPhone", "MemoryDiagnostics", "StbImageSharp" };
+            static readonly string[] Shared = { "WindowsPhone", "MemoryDiagnostics", "StbImageSharp", "SolreDor", "SolreDor.Example" };
 
             protected override Assembly Load(AssemblyName name)
             {
