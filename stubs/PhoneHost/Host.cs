@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -38,6 +39,7 @@ namespace PhoneHost
             StandIn.Reset();
             var host = new Host();
             var asm = Assembly.Load(appName);
+            NewProcess(asm);
             StandIn.Guard(() =>
             {
                 var appType = asm.GetTypes().First(t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract);
@@ -56,6 +58,34 @@ namespace PhoneHost
             StandIn.Pump();
             host.Output = host.Screen();
             return host;
+        }
+
+        static readonly Dictionary<FieldInfo, object> firstValues = new Dictionary<FieldInfo, object>();
+
+        /// <summary>
+        /// The phone starts an app in a new process; here every start shares the host's. So the writable static
+        /// fields of the app and of the libraries it ships get back the values they held before its first start
+        /// (read-only ones keep theirs); the platform's own state is StandIn.Reset's.
+        /// </summary>
+        static void NewProcess(Assembly app)
+        {
+            var runtime = Path.GetDirectoryName(typeof(object).Assembly.Location);
+            var seen = new HashSet<Assembly> { typeof(Application).Assembly };
+            var todo = new Stack<Assembly>(new[] { app });
+            while (todo.Count > 0)
+            {
+                var asm = todo.Pop();
+                if (!seen.Add(asm) || Path.GetDirectoryName(asm.Location) == runtime) continue;
+                foreach (var name in asm.GetReferencedAssemblies()) todo.Push(Assembly.Load(name));
+                foreach (var type in asm.GetTypes().Where(t => !t.ContainsGenericParameters))
+                    foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (f.IsLiteral || f.IsInitOnly) continue;
+                        object first;
+                        if (firstValues.TryGetValue(f, out first)) f.SetValue(null, first);
+                        else firstValues[f] = f.GetValue(null); // runs the class constructor first, as the first use would
+                    }
+            }
         }
 
         static string DefaultPage(Assembly asm)

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Microsoft.Phone.Controls;
+using AccountHelper.Common;
 
 namespace AccountHelper.View
 {
@@ -12,14 +13,16 @@ namespace AccountHelper.View
         public SettingView()
         {
             InitializeComponent();
-
+            //关于：联系邮箱
+            tbEmail.Text = ResourcesConstants.EmailAddress;
         }
 
         /// <summary>
         /// Despite the name, set true after the first selection change, which comes from the
         /// initial binding and must not animate.
+        /// 未保存背景时初始绑定不改变选择，故一开始即为 true，用户的第一次选择也做动画。
         /// </summary>
-        private bool _firstRun = false;
+        private bool _firstRun = MvvmViewModelLocator.Instance.SettingVM.UserDataSettings.SelectedBackgroundImage == null;
         private void ListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (_firstRun)

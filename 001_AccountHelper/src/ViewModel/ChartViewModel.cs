@@ -8,6 +8,7 @@ namespace AccountHelper.ViewModel
     using AccountHelper.Model;
     using AccountHelper.Common;
     using System.Windows;
+    using System;
 
     #endregion
 
@@ -29,7 +30,8 @@ namespace AccountHelper.ViewModel
         {
             series = new DataSeries<string, double>();
             series.Add(new DataPoint<string, double>("收入", App.CurrentUser.CurCharge));
-            series.Add(new DataPoint<string, double>("支出", App.CurrentUser.CurCost));
+            // CurCost 以负数累计，饼图取支出的金额（正数）
+            series.Add(new DataPoint<string, double>("支出", Math.Abs(App.CurrentUser.CurCost)));
         }
 
 

@@ -22,9 +22,9 @@ namespace AccountHelper.ViewModel
                 //保存更改
                 if (_userDataSettings != value)
                 {
-                    // Persists only when the reference changes, so assigning the same instance
-                    // saves nothing and in-place edits to its fields are never written.
+                    // 引用改变时保存；之后对其字段的修改（页面上选的背景、语言）由 UserSettings_PropertyChanged 保存
                     PersistHelper.SaveObjectToStorage<UserSettings>(value);
+                    value.PropertyChanged += UserSettings_PropertyChanged;
                 }
                 _userDataSettings = value;
                 RaisePropertyChanged("UserDataSettings");
@@ -43,23 +43,28 @@ namespace AccountHelper.ViewModel
 
         private void Init()
         {
-            // Replaced right away by the stored copy on the next line, which is what the page
-            // actually binds to.
-            UserDataSettings = new UserSettings();
-            // This assignment is what writes the loaded settings back through the setter, because
-            // it differs from the fresh instance above.
-            UserDataSettings = PersistHelper.LoadObjectFromStorage<UserSettings>();
+            // 读取保存的设置；首次启动（或保存的是 null）时用新的设置，语言为简体中文（同 App() 的默认 zh-CN）
+            UserDataSettings = PersistHelper.LoadObjectFromStorage<UserSettings>() ?? new UserSettings { SelectedLanguage = "简体中文" };
             BackgroundImageList = new ObservableCollection<string>();
             BackgroundImageList.Clear();
             BackgroundImageList.Add("/AccountHelper;component/Images/Backgound/background1.jpg");
             BackgroundImageList.Add("/AccountHelper;component/Images/Backgound/background2.jpg");
             _languagesList = new ObservableCollection<string>();
             _languagesList.Clear();
-            // Display names only; SettingsSelectIndex is the position in this list, so reordering
-            // changes which language an index selects.
+            // 仅显示名；其位置对应 UserSettings_PropertyChanged 保存的语言（0 zh-CN，1 en-US），调整顺序会改变对应关系
             _languagesList.Add("简体中文");
             _languagesList.Add("英文");
         }
+        private void UserSettings_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            PersistHelper.SaveObjectToStorage<UserSettings>(UserDataSettings);
+            if (e.PropertyName == "SelectedLanguage")
+            {
+                // 下次启动时 App() 按此设置语言
+                PersistHelper.SaveSettingToStorage("language", LanguagesList.IndexOf(UserDataSettings.SelectedLanguage) == 1 ? "en-US" : "zh-CN");
+            }
+        }
+
         public ObservableCollection<string> BackgroundImageList
         {
             get { return _backgroundImageList; }

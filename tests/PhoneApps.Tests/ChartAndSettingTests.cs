@@ -1,0 +1,100 @@
+using System.Collections.Generic;
+using AccountHelper;
+using AccountHelper.Common;
+using AccountHelper.Model;
+using PhoneHost;
+using Xunit;
+
+namespace PhoneApps.Tests
+{
+    public class ChartAndSettingTests
+    {
+        /// <summary>The menu's own path (MainVM.MenuCommand) to a page, then the screen.</summary>
+        static string Open(Host host, MenuType item)
+        {
+            MvvmViewModelLocator.Instance.MainVM.MenuCommand.Execute(item);
+            return host.Run("show");
+        }
+
+        /// <summary>Quits and starts the app again on the same phone.</summary>
+        static Host Restart(Host host)
+        {
+            host.Run("quit");
+            return Host.Start("AccountHelper");
+        }
+
+        [Fact]
+        public void ChartShowsThisMonthsIncomeAndCostsAsTwoPositiveSlices()
+        {
+            var host = TestPhone.Start("AccountHelper");
+            var entry = MvvmViewModelLocator.Instance.NewChargeVM;
+            entry.SelectType = new KeyValuePair<string, MoneyType>("收入", MoneyType.Charge);
+            entry.MAmount = 500;
+            entry.SaveCommand.Execute(null);
+            entry.SelectType = new KeyValuePair<string, MoneyType>("支出", MoneyType.Cost);
+            entry.MAmount = 20.5;
+            entry.SaveCommand.Execute(null);
+
+            var screen = Open(host, MenuType.Chart);
+            Assert.Contains("== ChartView /View/ChartView.xaml", screen);
+            Assert.Contains("TextBlock ApplicationTitle Text=\"AccountHelper\"", screen);
+            Assert.Contains("TextBlock PageTitle Text=\"图表\"", screen);
+            Assert.Contains("PieChart MainChart Series=[收入 500, 支出 20.5]", screen);
+        }
+
+        [Fact]
+        public void SettingsOpensOnItem0AndAboutOnItem2()
+        {
+            var host = TestPhone.Start("AccountHelper");
+            var screen = Open(host, MenuType.Setting);
+            Assert.Contains("Pivot pivotSetting Title=\"AccountHelper\" selected=0", screen);
+            host.Run("back");
+            screen = Open(host, MenuType.About);
+            Assert.Contains("Pivot pivotSetting Title=\"AccountHelper\" selected=2", screen);
+            Assert.Contains("PivotItem Header=\"关于\"", screen);
+            Assert.Contains("TextBlock tbEmail Text=\"" + ResourcesConstants.EmailAddress + "\"", screen);
+        }
+
+        [Fact]
+        public void ChosenBackgroundSwapsWithItsFadeAndIsKeptOverARestart()
+        {
+            const string second = "Image image Source=/AccountHelper;component/Images/Backgound/background2.jpg";
+            var host = TestPhone.Start("AccountHelper");
+            Open(host, MenuType.Setting);
+            Assert.Contains(second + " opacity=0\n", host.Run("pick ListBox#0 1"));
+            Assert.Contains(second + "\n", host.Run("wait 300"));
+
+            host = Restart(host);
+            var screen = Open(host, MenuType.Setting);
+            Assert.Contains(second + "\n", screen);
+            Assert.Contains("ListBox selected=1", screen);
+        }
+
+        [Fact]
+        public void ChosenLanguageTakesEffectAtTheNextStart()
+        {
+            var host = TestPhone.Start("AccountHelper");
+            Open(host, MenuType.Setting);
+            host.Run("pick lpLanguage 1");
+            host = Restart(host);
+            foreach (var tile in new[] { "New", "My Account", "Contact Me", "Chart", "Settings", "About" })
+                Assert.Contains("TextBlock Text=\"" + tile + "\"", host.Output);
+
+            Assert.Contains("ListPicker lpLanguage selected=1", Open(host, MenuType.Setting));
+            host.Run("pick lpLanguage 0");
+            host = Restart(host);
+            Assert.Contains("TextBlock Text=\"新建\"", host.Output);
+        }
+
+        [Fact]
+        public void SettingsOpenOverStoredNullSettings()
+        {
+            TestPhone.Wipe();
+            PersistHelper.SaveObjectToStorage<UserSettings>(null);
+            var host = Host.Start("AccountHelper");
+            var screen = Open(host, MenuType.Setting);
+            Assert.Contains("ListPicker lpLanguage selected=0", screen);
+            Assert.DoesNotContain("unhandled", screen);
+        }
+    }
+}
