@@ -21,15 +21,6 @@ namespace PhoneApps.Tests
         /// <summary>The profile's four values: name, income, costs, total.</summary>
         static string Profile(string screen) { return Regex.Replace(screen.Substring(screen.LastIndexOf("piProfile", StringComparison.Ordinal)), "\\s+", " "); }
 
-        static void Enter(Host host, string title, int type, string amount)
-        {
-            host.Run("tap tilesControl/0");
-            host.Run("type tbChargeTitle " + title);
-            host.Run("pick ListPicker#0 " + type);
-            host.Run("type TextBox#1 " + amount);
-            Assert.StartsWith("> appbar 0\n== MainView", host.Run("appbar 0"));
-        }
-
         [Fact]
         public void EachMenuTileDoesWhatItNames()
         {
@@ -52,7 +43,7 @@ namespace PhoneApps.Tests
         public void AnEntryStandsOnceInItsListAfterAReturnFromTheChart()
         {
             var host = TestPhone.Start("AccountHelper");
-            Enter(host, "工资", 1, "500");
+            TestPhone.Enter(host, "工资", 1, "500");
             host.Run("tap tilesControl/3");
             var screen = host.Run("back");
             Assert.Equal(1, Count(screen, "Text=\"工资\""));
@@ -72,7 +63,7 @@ namespace PhoneApps.Tests
             host.Run("type TextBox#1 500");
             var screen = host.Run("appbar 0");
             Assert.Contains("TextBlock Text=\"工资\"\n                TextBlock Text=\"500\"\n                TextBlock Text=\"12-03\"", Between(screen, "ListBox lbxCharges", "PanoramaItem piProfile"));
-            Enter(host, "午饭", 0, "20.5");
+            TestPhone.Enter(host, "午饭", 0, "20.5");
 
             var page = host.Run("tap tilesControl/0");
             Assert.Contains("TextBox tbChargeTitle Text=\"\"", page);
@@ -99,7 +90,7 @@ namespace PhoneApps.Tests
         public void AStoredMonthOtherThanThisOneStartsTheTotalsAtZero()
         {
             var host = TestPhone.Start("AccountHelper");
-            Enter(host, "工资", 1, "500");
+            TestPhone.Enter(host, "工资", 1, "500");
             host.Run("quit");
             var stored = PersistHelper.LoadObjectFromStorage<UserInfo>();
             stored.CurYearMonth = DateHelper.GetYearMonth(DateTime.Now.AddMonths(-1));

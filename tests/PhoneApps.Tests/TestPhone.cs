@@ -20,6 +20,16 @@ namespace PhoneApps.Tests
             }
         }
 
+        /// <summary>Saves one entry on NewChargeView (type 0 支出, 1 收入) and checks that the app goes back to MainView.</summary>
+        public static void Enter(Host host, string title, int type, string amount)
+        {
+            host.Run("tap tilesControl/0");
+            host.Run("type tbChargeTitle " + title);
+            host.Run("pick ListPicker#0 " + type);
+            host.Run("type TextBox#1 " + amount);
+            Assert.StartsWith("> appbar 0\n== MainView", host.Run("appbar 0"));
+        }
+
         /// <summary>Starts the app on a fresh phone through the host, as `dotnet run --project stubs/PhoneHost -- APP` does.</summary>
         public static Host Start(string app)
         {
