@@ -3,10 +3,10 @@ using System;
 namespace SolreDor.Commons.Phone.Controllers
 {
     /// <summary>
-    /// This marks fields to keep across tombstoning. Only single fields can be marked, and it is
+    /// This marks properties to keep across tombstoning. A property can be marked once, and it is
     /// not inherited.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Field, Inherited = false, AllowMultiple = false)]
+    [AttributeUsage(AttributeTargets.Property, Inherited = false, AllowMultiple = false)]
     public class TombstoneAttribute : Attribute
     {
     }
