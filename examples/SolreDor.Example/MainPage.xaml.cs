@@ -25,5 +25,10 @@ namespace SolreDor.Example
                 viewStack.SelectedIndex += 1;
             }
         }
+
+        private void ResetZoomButton_Click(object sender, RoutedEventArgs e)
+        {
+            zoomableContentControl.ResetZoom();
+        }
     }
 }

@@ -175,7 +175,7 @@ namespace PhoneHost
                         if (!delivered) throw new HostException("push: no open channel " + rest[0]);
                         break;
                     }
-                case "wait": StandIn.Clock.Advance(TimeSpan.FromMilliseconds(Num(arg(1)))); break;
+                case "wait": Wait(TimeSpan.FromMilliseconds(Num(arg(1)))); break;
                 case "quit": StandIn.RaiseClosing(); Closed = true; break;
                 default: throw new HostException("unknown command " + cmd);
             }
@@ -189,6 +189,20 @@ namespace PhoneHost
         }
 
         static void Guard(Action a) { StandIn.Guard(a); }
+
+        /// <summary>Lets the time pass frame by frame, each frame once its time has passed on the wall clock too, as on the phone:
+        /// what the app measures with DateTime.Now (a double tap's interval, the frames of inertia) then agrees with the virtual clock.</summary>
+        static void Wait(TimeSpan span)
+        {
+            var wall = System.Diagnostics.Stopwatch.StartNew();
+            for (var done = TimeSpan.Zero; done < span; )
+            {
+                var step = span - done < VirtualClock.Frame ? span - done : VirtualClock.Frame;
+                done += step;
+                if (done > wall.Elapsed) System.Threading.Thread.Sleep(done - wall.Elapsed);
+                StandIn.Clock.Advance(step);
+            }
+        }
 
         /// <summary>A drag in steps (translation), or a pinch (scale), then the lift with its final velocity.</summary>
         static void Drag(UIElement el, double dx, double dy, double scale)

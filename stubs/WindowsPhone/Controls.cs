@@ -351,13 +351,17 @@ namespace System.Windows.Controls.Primitives
         {
             if (!IsEnabled) return;
             IsPressed = true;
+            CaptureMouse();
             e.Handled = true;
         }
+
+        protected override void OnLostMouseCapture(MouseEventArgs e) { IsPressed = false; }
 
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
             if (!IsPressed) return;
             IsPressed = false;
+            ReleaseMouseCapture();
             e.Handled = true;
             if (IsEnabled) OnClick();
         }

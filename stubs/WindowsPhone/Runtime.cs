@@ -172,14 +172,15 @@ namespace System.Windows
             }
         }
 
-        /// <summary>Loads what is new in the tree (templates, Loaded), then measures and arranges the root at the screen's size.</summary>
+        /// <summary>Applies the templates of what is new in the tree, measures and arranges the root at the screen's size, then raises Loaded.</summary>
         public static void Layout()
         {
             var root = Application.Current == null ? null : Application.Current.RootVisual;
             if (root == null) return;
             for (int pass = 0; pass < 5; pass++)
             {
-                LoadTree(root);
+                var fresh = new List<FrameworkElement>();
+                Collect(root, fresh);
                 PendingSizeChanges.Clear();
                 Guard(() =>
                 {
@@ -188,19 +189,10 @@ namespace System.Windows
                 });
                 var changes = new List<Tuple<UIElement, Size>>(PendingSizeChanges);
                 foreach (var c in changes) { var fe = c.Item1 as FrameworkElement; if (fe != null) Guard(() => fe.RaiseSizeChanged(c.Item2)); }
-                foreach (var el in Walk(root).OfType<FrameworkElement>().ToList()) Guard(el.RaiseLayoutUpdated);
-                if (changes.Count == 0) break;
-            }
-        }
-
-        static void LoadTree(UIElement root)
-        {
-            for (int round = 0; round < 10; round++)
-            {
-                var fresh = new List<FrameworkElement>();
-                Collect(root, fresh);
-                if (fresh.Count == 0) return;
+                // As on the phone, Loaded comes after the layout pass, so a handler reads ActualWidth and ActualHeight.
                 foreach (var fe in fresh) if (fe.IsLoadedInternal) Guard(fe.RaiseLoaded);
+                foreach (var el in Walk(root).OfType<FrameworkElement>().ToList()) Guard(el.RaiseLayoutUpdated);
+                if (changes.Count == 0 && fresh.Count == 0) break;
             }
         }
 

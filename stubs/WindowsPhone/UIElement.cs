@@ -108,8 +108,11 @@ namespace System.Windows
         public event EventHandler<ManipulationDeltaEventArgs> ManipulationDelta;
         public event EventHandler<ManipulationCompletedEventArgs> ManipulationCompleted;
 
-        public bool CaptureMouse() { return true; }
-        public void ReleaseMouseCapture() { }
+        static UIElement captured;
+        public bool CaptureMouse() { captured = this; return true; }
+        /// <summary>Gives up the capture this element holds; it then hears OnLostMouseCapture (a button stops being pressed).</summary>
+        public void ReleaseMouseCapture() { if (captured != this) return; captured = null; OnLostMouseCapture(new MouseEventArgs()); }
+        protected virtual void OnLostMouseCapture(MouseEventArgs e) { }
 
         protected virtual void OnMouseLeftButtonDown(MouseButtonEventArgs e) { }
         protected virtual void OnMouseLeftButtonUp(MouseButtonEventArgs e) { }

@@ -270,6 +270,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
         void PhoneGestureButton_ManipulationStarted(object sender, ManipulationStartedEventArgs e)
         {
             _tapUp = false;
+            HoldTapped = false;
 
             // The hold timer starts only when a hold would do something. A tap released before the
             // interval only sets _tapUp, and the later tick then does nothing.
@@ -295,6 +296,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
                                              if (ContextItems == null || ContextItems.Count == 0)
                                              {
                                                  RaiseHoldTap();
+                                                 HoldTapped = true;
 
                                                  //off its a command
                                                  if (this.HoldTapCommand != null && this.HoldTapCommand.CanExecute(this.HoldTapCommandParamaeter))

@@ -489,9 +489,8 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
 					}
 				}
 
-				// Both zoom flags are cleared here, but the swipe flags are not;
-				// ManipulationStarted clears _swipeOccured before the next gesture.
-				_zoomOccured = false;
+				// _zoomOccured stays set so that the touch test below skips a zoom;
+				// ManipulationStarted clears it and _swipeOccured before the next gesture.
 				_zoomedIn = false;
 			}
 
@@ -515,9 +514,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
 				}
 			}
 
-			// This runs after the zoom flags were cleared above, yet it is still skipped after a
-			// zoom. The zoom branch only runs when _zoomOccured was already true, so the swipe
-			// test decides the outcome there.
+			// Only a touch with neither a swipe nor a zoom counts as a simple touch.
 			if (!_swipeOccured && !_zoomOccured)
 			{
 				// RaiseSimpleTouch repeats this null test, so the outer check only saves the call.
