@@ -48,5 +48,10 @@ namespace SolreDor.Example
         {
             ((ExampleViewModel)DataContext).LastCommand = "animation ended";
         }
+
+        private void ResetZoomButton_Click(object sender, RoutedEventArgs e)
+        {
+            zoomableContentControl.ResetZoom();
+        }
     }
 }

@@ -295,6 +295,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
                                              if (ContextItems == null || ContextItems.Count == 0)
                                              {
                                                  RaiseHoldTap();
+                                                 HoldTapped = true;
 
                                                  //off its a command
                                                  if (this.HoldTapCommand != null && this.HoldTapCommand.CanExecute(this.HoldTapCommandParamaeter))
