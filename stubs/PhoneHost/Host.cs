@@ -24,7 +24,6 @@ namespace PhoneHost
     public sealed class Host
     {
         PhoneApplicationFrame frame;
-        readonly StringBuilder output = new StringBuilder();
 
         /// <summary>What the start printed.</summary>
         public string Output { get; private set; }

@@ -158,13 +158,12 @@ namespace System.Windows
             var args = new DependencyPropertyChangedEventArgs(dp, old, value);
             if (dp.Metadata.PropertyChangedCallback != null) dp.Metadata.PropertyChangedCallback(this, args);
             OnPropertyChangedInternal(args);
-            var h = AnyPropertyChanged;
-            if (h != null) h(this, dp, old, value);
+            RaiseAnyPropertyChanged(dp, old, value);
         }
 
         internal virtual void OnPropertyChangedInternal(DependencyPropertyChangedEventArgs e) { }
 
-        internal void RaiseInheritedChanged(DependencyProperty dp, object old, object value)
+        internal void RaiseAnyPropertyChanged(DependencyProperty dp, object old, object value)
         {
             var h = AnyPropertyChanged;
             if (h != null) h(this, dp, old, value);

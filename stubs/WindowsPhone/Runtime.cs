@@ -157,7 +157,7 @@ namespace System.Windows
                 var inner = ex is System.Reflection.TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
                 if (Application.Current != null && Application.Current.RaiseUnhandledException(inner)) return;
                 AppThrew = true;
-                Report("unhandled exception: " + inner.GetType().Name + ": " + inner.Message + (Environment.GetEnvironmentVariable("STANDIN_TRACE") == "1" ? "\n" + inner : ""));
+                Report("unhandled exception: " + inner.GetType().Name + ": " + inner.Message);
             }
         }
 

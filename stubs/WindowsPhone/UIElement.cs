@@ -59,7 +59,7 @@ namespace System.Windows
             BindingExpression own;
             if (fe != null && fe.bindings.TryGetValue(FrameworkElement.DataContextProperty, out own)) { own.Refresh(); return; }
             if (fe != null && fe.HasLocalValue(FrameworkElement.DataContextProperty)) return;
-            RaiseInheritedChanged(FrameworkElement.DataContextProperty, null, GetValue(FrameworkElement.DataContextProperty));
+            RaiseAnyPropertyChanged(FrameworkElement.DataContextProperty, null, GetValue(FrameworkElement.DataContextProperty));
             foreach (var c in new List<UIElement>(VisualChildren)) c.OnInheritedChanged();
         }
 

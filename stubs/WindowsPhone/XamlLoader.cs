@@ -275,7 +275,6 @@ namespace System.Windows.Xaml
             if (key == null && value is ControlTemplate) key = ((ControlTemplate)value).TargetType;
             if (key == null) throw new XamlParseException(Where(c) + "a resource needs x:Key", null);
             dict[key] = value;
-            var fe = value as DependencyObject;
             var name = (string)c.Attribute(X + "Name");
             if (name != null) ctx.Scope.Register(name, value);
         }

@@ -24,10 +24,9 @@ namespace Alexis.WindowsPhone.Controls.Turnstile
         public void AnimateTiles(EnterMode mode, YDirection yDirection, ZDirection zDirection, TimeSpan duration)
         {
             LastAnimation = mode + " " + yDirection + " " + zDirection;
-            for (int i = 0; i < Items.Count || ItemContainerGenerator.ContainerFromIndex(i) != null; i++)
+            UIElement tile;
+            for (int i = 0; (tile = ItemContainerGenerator.ContainerFromIndex(i) as UIElement) != null; i++)
             {
-                var tile = ItemContainerGenerator.ContainerFromIndex(i) as UIElement;
-                if (tile == null) break;
                 tile.Opacity = 1;
             }
         }
