@@ -364,6 +364,9 @@ public class LibraryHelperTests
         Assert.Equal("sale", text.Text);
         Assert.Equal(new[] { "Title", ">shop", "Title", "shop>sale" }, seen);
         Assert.NotNull(model.Steps);
+        var second = new TaskModel();
+        Assert.NotNull(second.Steps);
+        Assert.NotSame(model.Steps, second.Steps);
 
         var basket = new Basket();
         seen = Watch(basket);

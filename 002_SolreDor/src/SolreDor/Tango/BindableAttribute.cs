@@ -3,8 +3,8 @@ using System;
 namespace SolreDor.Tango {
 	public class BindableAttribute : Attribute {
 		/// <summary>
-		/// When true, Bindable fills the property with Activator.CreateInstance of its type during
-		/// registration.
+		/// When true, Bindable fills the property with Activator.CreateInstance of its type in each
+		/// new instance.
 		/// </summary>
 		public Boolean Initialize;
 		/// <summary>
