@@ -51,7 +51,7 @@ namespace AccountHelper
         public MainViewModel MainVM
         {
             // Each view model is created on first access and then reused, so returning to a page
-            // shows the same state.
+            // shows the same state. ChartVM alone is built anew on each access.
             get
             {
                 return _mainVM ?? (_mainVM = new MainViewModel());
@@ -89,7 +89,8 @@ namespace AccountHelper
         {
             get
             {
-                return _chartVM ?? (_chartVM = new ChartViewModel());
+                // 每次打开图表页都按当前合计重新生成，不沿用第一次打开时的数值
+                return _chartVM = new ChartViewModel();
             }
         }
     }

@@ -24,6 +24,8 @@ namespace PhoneApps.Tests
         public void ChartShowsThisMonthsIncomeAndCostsAsTwoPositiveSlices()
         {
             var host = TestPhone.Start("AccountHelper");
+            Assert.Contains("PieChart MainChart Series=[收入 0, 支出 0]", Open(host, MenuType.Chart));
+            host.Run("back");
             TestPhone.Enter(host, "工资", 1, "500");
             TestPhone.Enter(host, "午饭", 0, "20.5");
 

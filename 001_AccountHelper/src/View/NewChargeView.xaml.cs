@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
+using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using GalaSoft.MvvmLight.Messaging;
 using AccountHelper.Languages;
@@ -34,6 +35,16 @@ namespace AccountHelper.View
             // Focus is set on Loaded because the text box cannot take focus before it is in the
             // visual tree.
             tbChargeTitle.Focus();
+        }
+
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            // 返回离开后本页不再使用，注销消息，以免旧页面实例也响应之后的 GoBack
+            if (e.NavigationMode == NavigationMode.Back)
+            {
+                Messenger.Default.Unregister(this);
+            }
+            base.OnNavigatedFrom(e);
         }
 
         private void AppBar_Save(object sender, EventArgs e)

@@ -23,8 +23,8 @@ namespace AccountHelper.ViewModel
         public double TotalCost { get; set; }
 
         /// <summary>
-        /// Values are read once, when the view model is built. The locator caches this instance, so
-        /// later changes to the current user's totals do not reach the chart.
+        /// Values are read when the view model is built. The locator builds a new instance each time
+        /// the chart page opens, so the chart shows the current user's totals at that moment.
         /// </summary>
         public ChartViewModel()
         {

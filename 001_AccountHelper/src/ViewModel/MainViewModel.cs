@@ -82,6 +82,7 @@ namespace AccountHelper.ViewModel
             set
             {
                 info = value;
+                App.CurrentUser = value;
                 RaisePropertyChanged("Info");
             }
         }
