@@ -89,7 +89,7 @@ namespace Petzold.Phone.Silverlight {
 
 				deltaEventArgs.CumulativeManipulation = new ManipulationDelta(
 					deltaEventArgs.CumulativeManipulation.Translation + translation,
-					new Vector());
+					deltaEventArgs.CumulativeManipulation.Scale);
 
 				deltaEventArgs.Velocities = new ManipulationVelocities(
 					velocity, new Vector());

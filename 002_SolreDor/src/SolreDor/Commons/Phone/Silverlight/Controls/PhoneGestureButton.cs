@@ -27,6 +27,11 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
         /// finger from a finished tap.
         /// </summary>
         private bool _tapUp = false;
+        /// <summary>
+        /// The hold timer of the latest press. The next press stops it, so it cannot take that
+        /// press for its own hold.
+        /// </summary>
+        DispatcherTimer _tmrHold;
         Popup _popup;
         ContentControl _contentRegion;
 
@@ -230,7 +235,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
 
                 // The back animations close the popup only when they complete, so the menu stays
                 // visible while it animates away.
-                if (_topBackStoryboard != null && _bottomStoryboard != null)
+                if (_topBackStoryboard != null && _bottomBackStoryboard != null)
                 {
                     _topBackStoryboard.Completed += _topStoryboard_Completed;
                     _bottomBackStoryboard.Completed += _bottomStoryboard_Completed;
@@ -271,13 +276,16 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
         {
             _tapUp = false;
 
+            if (_tmrHold != null)
+                _tmrHold.Stop();
+
             // The hold timer starts only when a hold would do something. A tap released before the
             // interval only sets _tapUp, and the later tick then does nothing.
             if (HoldTapCommand != null || HoldTap != null || ContextItems.Count > 0)
             {
                 // A new timer is made for each press. Its tick stops it first, so each timer fires
                 // at most once.
-                DispatcherTimer _tmrHold = new DispatcherTimer();
+                _tmrHold = new DispatcherTimer();
                 // HoldTapDuration is in milliseconds, so the default of 13000 means a hold lasts
                 // 13 seconds before it fires.
                 _tmrHold.Interval = TimeSpan.FromMilliseconds(HoldTapDuration);
@@ -381,7 +389,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
                                                              var item = (PhoneGestureButtonContextItem)((TextBlock)s).Tag;
                                                              if (item.Command != null && item.Command.CanExecute(item.CommandParameter))
                                                              {
-                                                                 item.Command.Execute(this.DataContext);
+                                                                 item.Command.Execute(item.CommandParameter);
                                                              }
 
                                                              // The back animation runs whether or not the command

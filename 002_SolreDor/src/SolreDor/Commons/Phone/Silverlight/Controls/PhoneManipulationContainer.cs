@@ -378,9 +378,12 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
 		/// <param name="e">Event Arguments.</param>
 		private void PhoneManipulationContainer_Loaded(object sender, RoutedEventArgs e)
 		{
-			// The handlers are attached on Loaded, not in the constructor. If Loaded is raised
-			// again for the same instance, for example after the control is removed and re-added,
-			// each handler is attached again and every gesture is reported more than once.
+			// The handlers are attached on Loaded, not in the constructor. Removing them first keeps
+			// a Loaded raised again, for example after the control is removed and re-added, from
+			// attaching them twice.
+			ManipulationCompleted -= new EventHandler<ManipulationCompletedEventArgs>(PhoneManipulationContainer_ManipulationCompleted);
+			ManipulationDelta -= new EventHandler<ManipulationDeltaEventArgs>(PhoneManipulationContainer_ManipulationDelta);
+			ManipulationStarted -= new EventHandler<ManipulationStartedEventArgs>(PhoneManipulationContainer_ManipulationStarted);
 			ManipulationCompleted += new EventHandler<ManipulationCompletedEventArgs>(PhoneManipulationContainer_ManipulationCompleted);
 			ManipulationDelta += new EventHandler<ManipulationDeltaEventArgs>(PhoneManipulationContainer_ManipulationDelta);
 			ManipulationStarted += new EventHandler<ManipulationStartedEventArgs>(PhoneManipulationContainer_ManipulationStarted);

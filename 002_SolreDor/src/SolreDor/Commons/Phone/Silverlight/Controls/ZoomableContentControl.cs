@@ -102,12 +102,13 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
 
         private void ZoomableElement_Loaded(object sender, RoutedEventArgs e)
         {
-            SetUp();
+            if (_compositeTransform == null)
+                SetUp();
         }
 
         /// <summary>
-        /// Runs on Loaded. Children[0] becomes the content and every other child is removed, so at
-        /// least one child must exist by then.
+        /// Runs on the first Loaded. Children[0] becomes the content and every other child is removed,
+        /// so at least one child must exist by then.
         /// </summary>
         private void SetUp()
         {
@@ -342,6 +343,19 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
         void ZoomableImage_ManipulationStarted(object sender, ManipulationStartedEventArgs e)
         {
             _killiniteria = true;
+
+            // A finished storyboard holds its end values over the local values that the gesture
+            // writes, so the values shown are kept as local values and the storyboards stopped.
+            var scaleX = _compositeTransform.ScaleX;
+            var scaleY = _compositeTransform.ScaleY;
+            var translateX = _compositeTransform.TranslateX;
+            var translateY = _compositeTransform.TranslateY;
+            _zoomStoryboard.Stop();
+            _slideStoryboard.Stop();
+            _compositeTransform.ScaleX = scaleX;
+            _compositeTransform.ScaleY = scaleY;
+            _compositeTransform.TranslateX = translateX;
+            _compositeTransform.TranslateY = translateY;
         }
 
         /// <summary>
@@ -398,9 +412,12 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
         public void ResetZoom()
         {
             // Resets instantly, without animation, and only when scaled above 1. The offset goes
-            // to 1, the same resting value that ZoomToPoint and ZoomBack use.
+            // to 1, the same resting value that ZoomToPoint and ZoomBack use. The storyboards are
+            // stopped first, so values they hold do not hide the local ones.
             if (_compositeTransform.ScaleX > 1)
             {
+                _zoomStoryboard.Stop();
+                _slideStoryboard.Stop();
                 ((CompositeTransform)((TransformGroup)_content.RenderTransform).Children[0]).TranslateX = 1;
                 ((CompositeTransform)((TransformGroup)_content.RenderTransform).Children[0]).TranslateY = 1;
                 ((CompositeTransform)((TransformGroup)_content.RenderTransform).Children[0]).ScaleX = 1;
@@ -433,8 +450,10 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
             }
             else
             {
-                // The offset is -3p + size/2. For example, p.X 100 with width 480 gives -300 + 240
-                // = -60.
+                // The offset is -3p + size/2, reckoned for a scale center at 0, where a pinch may
+                // have moved it. For example, p.X 100 with width 480 gives -300 + 240 = -60.
+                _compositeTransform.CenterX = 0;
+                _compositeTransform.CenterY = 0;
                 _zoomXDa.To = 3;
                 _zoomYDa.To = 3;
                 _slideXDa.To = (p.X * 3 * -1) + (_content.ActualWidth / 2);
