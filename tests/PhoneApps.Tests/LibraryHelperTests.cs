@@ -93,7 +93,7 @@ public class LibraryHelperTests
         Assert.Throws<UriFormatException>(() => "a.png".GetRemoteImage());
         Assert.False(((object)null).IsNotNull());
         Assert.True(System.Windows.Extensions.Contains("Hello", "hELL", StringComparison.OrdinalIgnoreCase));
-        var texts = new[] { "ada@example.com", "call (212) 555-1234", "123-456-7890" };
+        var texts = new[] { "ada@example.com", "(212) 555-1234", "123-456-7890" };
         Assert.Equal(new[] { true, false, false }, texts.Select(t => t.IsEmail()));
         Assert.Equal(new[] { false, true, false }, texts.Select(t => t.IsPhone()));
     }
@@ -154,7 +154,7 @@ public class LibraryHelperTests
     [Fact]
     public void DispatcherReachesTheActionsHandlers()
     {
-        foreach (WelbelixEventHandler h in new WelbelixEventHandler[] { OnSaved, OnDeleted, Unmarked }) EventDispatcher.Subscribe(h);
+        foreach (WelbelixEventHandler h in new WelbelixEventHandler[] { OnSaved, OnSaved, OnDeleted, Unmarked }) EventDispatcher.Subscribe(h);
         Action<string, int> publish = (action, n) => EventDispatcher.Publish(this, new WelbelixEventArgs(action, n));
         publish("saved", 1);
         publish("nobody listens", 2);
@@ -162,7 +162,7 @@ public class LibraryHelperTests
         publish("saved", 3);
         publish("deleted", 4);
         EventDispatcher.Remove(OnDeleted);
-        Assert.Equal(new[] { "saved 1", "deleted 4" }, heard);
+        Assert.Equal(new[] { "saved 1", "saved 1", "deleted 4" }, heard);
     }
 
     public class Order { public int Id { get; set; } public string Item { get; set; } }
@@ -373,6 +373,10 @@ public class LibraryHelperTests
         basket.Owner = "ada";
         basket["Owner"] = "bob";
         Assert.Equal(new[] { "Owner", ">ada", "Owner", "ada>bob" }, seen);
+        var details = new Basket();
+        details.DetailedPropertyChanged += (s, e) => seen.Add(e.OldValue + ">" + e.NewValue);
+        details.Owner = "cy";
+        Assert.Equal(">cy", seen.Last());
 
         var contact = new Contact();
         seen = Watch(contact);

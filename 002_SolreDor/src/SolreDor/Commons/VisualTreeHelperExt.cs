@@ -18,20 +18,21 @@ namespace SolreDor.Commons
         /// </summary>
         public static FrameworkElement FindDescendent(FrameworkElement element, string name)
         {
-            Stack<FrameworkElement> nodes = new Stack<FrameworkElement>();
+            Stack<DependencyObject> nodes = new Stack<DependencyObject>();
 
             //-- Push Level 1 Children
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); ++i)
             {
-                // Non-FrameworkElement children become null entries; they are skipped for matching
-                // but their children are still walked.
-                nodes.Push(VisualTreeHelper.GetChild(element, i) as FrameworkElement);
+                // Non-FrameworkElement children are skipped for matching but their children are
+                // still walked.
+                nodes.Push(VisualTreeHelper.GetChild(element, i));
             }
 
             //-- Traverse the vist tree
             while (nodes.Count > 0)
             {
-                FrameworkElement fe = nodes.Pop();
+                DependencyObject node = nodes.Pop();
+                FrameworkElement fe = node as FrameworkElement;
                 if (fe != null &&
                     String.Equals(fe.Name, name))
                 {
@@ -40,11 +41,11 @@ namespace SolreDor.Commons
                 }
 
                 //-- Go into the fe's children
-                for (int i = 0; i < VisualTreeHelper.GetChildrenCount(fe); ++i)
+                for (int i = 0; i < VisualTreeHelper.GetChildrenCount(node); ++i)
                 {
                     // Pushing children in order means the last child is popped first, so siblings
                     // are searched right to left.
-                    nodes.Push(VisualTreeHelper.GetChild(fe, i) as FrameworkElement);
+                    nodes.Push(VisualTreeHelper.GetChild(node, i));
                 }
             }
 
@@ -62,8 +63,8 @@ namespace SolreDor.Commons
         }
 
         /// <summary>
-        /// Recursive depth-first search by Tag. Each non-matching FrameworkElement gets its
-        /// template applied first so its templated children exist before being walked.
+        /// Recursive depth-first search by Tag. Each non-matching Control gets its template
+        /// applied first so its templated children exist before being walked.
         /// </summary>
         private static FrameworkElement FindChild(UIElement parent, string tag)
         {
@@ -77,7 +78,7 @@ namespace SolreDor.Commons
                     else if (child is FrameworkElement)
                     {
                         // Trigger the framework to create this UI element
-                        (child as FrameworkElement).OnApplyTemplate();
+                        if (child is Control) (child as Control).ApplyTemplate();
 
                         var ret = FindChild(child as FrameworkElement, tag);
                         if (ret != null)
@@ -110,7 +111,7 @@ namespace SolreDor.Commons
                         else if (child is FrameworkElement)
                         {
                             // Trigger the framework to create this UI element
-                            (child as FrameworkElement).OnApplyTemplate();
+                            if (child is Control) (child as Control).ApplyTemplate();
 
                             var ret = FindChild(child as FrameworkElement, tag);
                             if (ret != null)

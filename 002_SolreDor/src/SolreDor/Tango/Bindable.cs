@@ -34,7 +34,7 @@ namespace SolreDor.Tango {
 			if (DetailedPropertyChanged != null) {
 				var oldValue = this.GetValue(DependencyProperties[propertyName]);
 				this.SetValue(DependencyProperties[propertyName], value);
-				if (oldValue != value) DetailedPropertyChanged.Invoke(this, new DetailedPropertyChangedEventArgs(propertyName, oldValue, value));
+				if (!Equals(oldValue, value)) DetailedPropertyChanged.Invoke(this, new DetailedPropertyChangedEventArgs(propertyName, oldValue, value));
 			} else {
 				this.SetValue(DependencyProperties[propertyName], value);
 			}

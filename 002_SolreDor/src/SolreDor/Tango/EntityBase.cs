@@ -47,7 +47,7 @@ namespace SolreDor.Tango
                         {
                             // Strings start as "". Classes with a public parameterless constructor
                             // get a new instance. Nullable types get their underlying default, for
-                            // example 0 for int?.
+                            // example 0 for int?. Other types stay null.
                             if (attr.PropertyType.Equals(typeof(String)))
                             {
                                 Set(attr.Name, "");
@@ -58,7 +58,7 @@ namespace SolreDor.Tango
                             {
                                 Set(attr.Name, Activator.CreateInstance(attr.PropertyType));
                             }
-                            else
+                            else if (uType != null)
                             {
                                 //Nullable type..
                                 Set(attr.Name, Activator.CreateInstance(uType));
@@ -107,9 +107,9 @@ namespace SolreDor.Tango
             {
                 // A name not registered in the constructor throws KeyNotFoundException.
                 Object current = ChangeProperties[propertyName];
-                // This compares references, so a boxed 5 set over a boxed 5 still raises the
-                // events. Equal strings built separately do too.
-                if (current != value)
+                // This compares values, so a boxed 5 set over a boxed 5 raises nothing, nor do
+                // equal strings built separately.
+                if (!Equals(current, value))
                 {
                     // The value is stored before the handlers run, so Get inside them returns the
                     // new value.

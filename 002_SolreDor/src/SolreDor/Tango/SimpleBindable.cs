@@ -44,17 +44,15 @@ namespace SolreDor.Tango {
             // A name not registered in the constructor throws KeyNotFoundException.
             object o = ChangeProperties[propertyName];
 
-            // Compares references, so a boxed value type always counts as changed, even when the
-            // same number is set again.
-            if(o != value) {
+            // Compares values, so setting the same number or an equal string again counts as no
+            // change.
+            if(!Equals(o, value)) {
                 ChangeProperties[propertyName] = value;
                 if(prop != null) {
                     prop(this, new PropertyChangedEventArgs(propertyName));
-                    // DetailedPropertyChanged fires only when PropertyChanged also has a
-                    // subscriber.
-                    if(dprop!=null) {
-                        dprop(this, new DetailedPropertyChangedEventArgs(propertyName,o,value));
-                    }
+                }
+                if(dprop!=null) {
+                    dprop(this, new DetailedPropertyChangedEventArgs(propertyName,o,value));
                 }
             }
         }

@@ -33,10 +33,11 @@ namespace SolreDor.Commons.Messaging
             {
                 if (a.GetType() == typeof(ActionAttribute))
                 {
-                    for (int i = 0; i < _welbelixEvent.Count; i++)
+                    for (int i = _welbelixEvent.Count - 1; i >= 0; i--)
                     {
                         // Delegate equality compares target and method, so an equal delegate
-                        // instance also matches.
+                        // instance also matches. Walking backwards keeps a removal from skipping
+                        // the entry that moves into its place.
                         if (_welbelixEvent[i].Handler == d)
                             _welbelixEvent.RemoveAt(i);
                     }

@@ -13,7 +13,7 @@ namespace SolreDor.Silverlight.Commons.Commands {
             _canExecute = sender => true;
         }
 
-        public DelegateCommand() {
+        public DelegateCommand() : this(parameter => { }) {
         }
 
         public DelegateCommand(Action<object> executeAction, Func<object, bool> canExecute) {

@@ -7,7 +7,8 @@ namespace SolreDor.Silverlight.Commons.Utilities {
 	public class EnumUtils {
 
 		/// <summary>
-		/// Returns the member's DescriptionAttribute text, or its name when it has none. A null
+		/// Returns the member's DescriptionAttribute text, or its name when it has none; a value
+		/// that names no single member, such as combined flags, gives its ToString form. A null
 		/// value returns null.
 		/// </summary>
 		public static string StringValueOf(Enum value) {
@@ -15,7 +16,7 @@ namespace SolreDor.Silverlight.Commons.Utilities {
 				return null;
 			}
 			System.Reflection.FieldInfo fi = value.GetType().GetField(value.ToString());
-			DescriptionAttribute[] attributes = (DescriptionAttribute[])fi.GetCustomAttributes(
+			DescriptionAttribute[] attributes = fi == null ? new DescriptionAttribute[0] : (DescriptionAttribute[])fi.GetCustomAttributes(
 				typeof(DescriptionAttribute), false);
 
 			if (attributes.Length > 0) {

@@ -33,12 +33,12 @@ namespace SolreDor.Commons.Phone.Silverlight.Commands
             return select.GetValue(CommandProperty) as ICommand;
         }
 
-        public static ICommand GetCommandParameter(DependencyObject obj)
+        public static object GetCommandParameter(DependencyObject obj)
         {
-            return (ICommand)obj.GetValue(CommandParameterProperty);
+            return obj.GetValue(CommandParameterProperty);
         }
 
-        public static void SetCommandParameter(DependencyObject obj, ICommand value)
+        public static void SetCommandParameter(DependencyObject obj, object value)
         {
             obj.SetValue(CommandParameterProperty, value);
         }

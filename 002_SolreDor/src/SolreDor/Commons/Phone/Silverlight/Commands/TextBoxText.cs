@@ -34,14 +34,14 @@ namespace SolreDor.Commons.Phone.Silverlight.Commands {
 
 
 
-		public static void SetCommandParameter(DependencyObject obj, ICommand value) {
+		public static void SetCommandParameter(DependencyObject obj, object value) {
 			obj.SetValue(CommandParameterProperty, value);
 		}
 
 
 
-		public static ICommand GetCommandParameter(DependencyObject obj) {
-			return (ICommand)obj.GetValue(CommandParameterProperty);
+		public static object GetCommandParameter(DependencyObject obj) {
+			return obj.GetValue(CommandParameterProperty);
 		}
 
 
