@@ -118,10 +118,23 @@ namespace PhoneApps.Tests
         }
 
         [Fact]
+        public void ACueButtonBoxWithoutADisplayPartShowsTheTextWhileEditing()
+        {
+            var host = Example();
+            var box = new CueButtonTextBox { Name = "plainBox", Style = new Style(typeof(CueButtonTextBox)) };
+            ((Panel)host.Page.FindName("LayoutRoot")).Children.Add(box);
+            host.Run("show");
+            host.Run("type plainBox hello");
+            Assert.Equal(1.0, box.Foreground.Opacity);
+        }
+
+        [Fact]
         public void FlowPanelWrapsIntoTheNextRowAtItsWidth()
         {
-            var screen = Example().Run("layout flowPanel");
+            var host = Example();
+            var screen = host.Run("layout flowPanel");
             Assert.Contains("[0] Border x=0 y=0 w=200 h=50\n  [1] Border x=210 y=0 w=200 h=50\n  [2] Border x=0 y=55 w=200 h=60\n", screen);
+            Assert.Equal(new Size(410, 115), ((FlowPanel)host.Page.FindName("flowPanel")).DesiredSize);
         }
 
         [Fact]
@@ -132,6 +145,7 @@ namespace PhoneApps.Tests
             panel.Measure(new Size(480, 120));
             panel.Arrange(new Rect(0, 0, 480, 120));
             Assert.Equal(new[] { "0,0", "0,55", "210,0" }, panel.Children.Select(c => StandIn.LayoutSlotOf(c).X + "," + StandIn.LayoutSlotOf(c).Y));
+            Assert.Equal(new Size(410, 105), panel.DesiredSize);
         }
 
         [Fact]
@@ -163,6 +177,10 @@ namespace PhoneApps.Tests
             StandIn.Clock.Advance(TimeSpan.FromMilliseconds(300));
             Assert.Equal("a.png", ((Image)png.Children[0]).Source.ToString());
             Assert.Equal(1, ended);
+            png.Start();
+            png.Start();
+            for (int i = 0; i < 3; i++) StandIn.Clock.Advance(TimeSpan.FromMilliseconds(100));
+            Assert.Equal("a.png", ((Image)png.Children[0]).Source.ToString());
         }
 
         [Fact]
@@ -178,6 +196,10 @@ namespace PhoneApps.Tests
             Assert.Equal(new[] { 30.0, 240 - 30 - 30, 30 }, grid.RowDefinitions.Select(r => r.Height.Value));
             Assert.Equal(new[] { 20.0, 300 - 20 - 20, 20 }, grid.ColumnDefinitions.Select(c => c.Width.Value));
             Assert.Contains("Image imageMM Source=/Images/panel.png transform=Group[Translate(X=-20 Y=-30), Scale(X=4.333 Y=4.5)]", host.Run("show"));
+            var set = new Scale9Control { Width = 300, Height = 240, Source = "/Images/panel.png", CenterRect = control.CenterRect, ImageSize = control.ImageSize };
+            ((Panel)host.Page.FindName("LayoutRoot")).Children.Add(set);
+            host.Run("show");
+            Assert.Equal(new object[] { new Rect(20, 30, 60, 40), new Point(100, 100) }, new object[] { set.CenterRect, set.ImageSize });
         }
     }
 }

@@ -75,6 +75,7 @@ namespace SolreDor.Commons.Controls {
         }
 
         public void Start() {
+            _dt.Stop();
             _dt = new DispatcherTimer();
             _dt.Tick += _dt_Tick;
             _count = 0;

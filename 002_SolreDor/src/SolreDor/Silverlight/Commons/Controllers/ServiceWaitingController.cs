@@ -156,23 +156,24 @@ namespace SolreDor.Silverlight.Commons.Controllers
         {
             if (_serviceWaitStack.Count > 0)
             {
-                var statusChange = !this.IsBusy;    // From not busy to busy
                 // IsBusy is set on the UI dispatcher so bound controls receive the change on their
-                // own thread.
+                // own thread; the flip is judged and announced there too, against the IsBusy that
+                // the updates queued before it have set.
                 Deployment.Current.Dispatcher.BeginInvoke(() => 
                 {
+                    var statusChange = !this.IsBusy;    // From not busy to busy
                     this.IsBusy = true;
+                    if (statusChange) OnBusyStatusChange();
                 });
-                if (statusChange) OnBusyStatusChange();
             }
             else
             {
-                var statusChange = this.IsBusy;     // From busy to not busy
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
+                    var statusChange = this.IsBusy;     // From busy to not busy
                     this.IsBusy = false;
+                    if (statusChange) OnBusyStatusChange();
                 });
-                if (statusChange) OnBusyStatusChange();
             }
         }
         #endregion

@@ -32,10 +32,11 @@ namespace SolreDor.Silverlight.Commons.Controls
 
         void Scale9Control_Loaded(object sender, RoutedEventArgs e)
         {
-            // Each load overwrites CenterRect and ImageSize with these defaults, replacing values
-            // set before loading.
-            SetValue(CenterRectProperty, new Rect(10, 10, 10, 10));
-            SetValue(ImageSizeProperty, new Point(200, 200));
+            // CenterRect and ImageSize get these defaults only where no value was set before loading.
+            if (ReadLocalValue(CenterRectProperty) == DependencyProperty.UnsetValue)
+                SetValue(CenterRectProperty, new Rect(10, 10, 10, 10));
+            if (ReadLocalValue(ImageSizeProperty) == DependencyProperty.UnsetValue)
+                SetValue(ImageSizeProperty, new Point(200, 200));
             // Subscribed on each load, so a control loaded more than once handles SizeChanged once
             // per load.
             SizeChanged += new SizeChangedEventHandler(Slice9Grid_SizeChanged);

@@ -155,7 +155,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controllers
 
                             if (HttpChannel != null)
                             {
-                                if (HttpChannel.ChannelUri.ToString() == uriString)
+                                if (HttpChannel.ChannelUri != null && HttpChannel.ChannelUri.ToString() == uriString)
                                 {
                                     SubscribeToChannelEvents();
                                     SubscribeToNotifications();
@@ -335,6 +335,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controllers
         {
             Deployment.Current.Dispatcher.BeginInvoke(() =>
             {
+                RaiseErrorOccured(new Exception(e.Message));
             });
         }
 

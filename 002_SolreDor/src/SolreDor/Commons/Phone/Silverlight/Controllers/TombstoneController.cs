@@ -32,7 +32,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controllers {
 						// Deactivate runs before the value is read, so the saved object is in its
 						// deactivated state.
 						if (implemetsTombstoneableInterface)
-							((ITombstoneable)pi.GetValue(source, null)).Deactivate();
+							((ITombstoneable)pi.GetValue(source, null))?.Deactivate();
 
 						var value = pi.GetValue(source, null);
 						var key = TombstoneName + pi.Name;
@@ -69,7 +69,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controllers {
 							pi.SetValue(source, PhoneApplicationService.Current.State[TombstoneName + pi.Name], null);
 							// Activate runs on the object just assigned to the property.
 							if (implemetsTombstoneableInterface)
-								((ITombstoneable)pi.GetValue(source, null)).Activate();
+								((ITombstoneable)pi.GetValue(source, null))?.Activate();
 
 						}
 

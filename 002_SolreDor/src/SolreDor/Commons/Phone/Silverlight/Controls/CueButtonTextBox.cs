@@ -168,9 +168,9 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
             // editing happens in the actual TextBox.
             Check();
 
+            Foreground.Opacity = 1;
             if (_displayTextBlock != null)
             {
-                Foreground.Opacity = 1;
                 _displayTextBlock.Visibility = Visibility.Collapsed;
                 _displayTextBlock.Foreground.Opacity = 0;
             }

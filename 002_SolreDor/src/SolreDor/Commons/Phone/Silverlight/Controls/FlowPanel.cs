@@ -41,15 +41,22 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls {
         protected override Size MeasureOverride(Size constraint) {
             var layoutSlotSize = new Size();
             var desiredSize = new Size();
+            // Sizes are taken along the flow: for a vertical FlowDirection width and height are
+            // swapped here and back at the end. Each child counts with the spacing that
+            // ArrangeOverride puts after it, and so does the room, so both wrap alike.
+            var vertical = _flowDirection == Orientation.Vertical;
+            Func<Size, Size> alongFlow = size => vertical ? new Size(size.Height, size.Width) : size;
+            var spacing = alongFlow(new Size(_horizontSpacing, _verticalSpacing));
+            var flowWidth = alongFlow(constraint).Width + spacing.Width;
 
             foreach(UIElement child in Children) {
                 child.Measure(constraint);
 
-                var childDesiredSize = child.DesiredSize;
+                var childDesiredSize = alongFlow(child.DesiredSize);
+                childDesiredSize.Width += spacing.Width;
+                childDesiredSize.Height += spacing.Height;
 
-                // Measuring always wraps by width and leaves out both spacing values, whatever
-                // FlowDirection is.
-                if(layoutSlotSize.Width + childDesiredSize.Width > constraint.Width) {
+                if(layoutSlotSize.Width + childDesiredSize.Width > flowWidth) {
                     desiredSize.Width = Math.Max(layoutSlotSize.Width, desiredSize.Width);
                     desiredSize.Height += layoutSlotSize.Height;
 
@@ -58,7 +65,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls {
 
                     // A child wider than the constraint takes a row of its own, and the slot is
                     // reset so the next child starts a fresh row.
-                    if(childDesiredSize.Width > constraint.Width) {
+                    if(childDesiredSize.Width > flowWidth) {
                         desiredSize.Width = Math.Max(childDesiredSize.Width, desiredSize.Width);
                         desiredSize.Height += childDesiredSize.Height;
 
@@ -70,11 +77,16 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls {
                 }
             }
 
-            // Adds the last open row; with no children the result is 0 x 0.
+            // Adds the last open row and takes off the spacing after the last child and row; with
+            // no children the result is 0 x 0.
             desiredSize.Width = Math.Max(layoutSlotSize.Width, desiredSize.Width);
             desiredSize.Height += layoutSlotSize.Height;
+            if(Children.Count > 0) {
+                desiredSize.Width -= spacing.Width;
+                desiredSize.Height -= spacing.Height;
+            }
 
-            return desiredSize;
+            return alongFlow(desiredSize);
         }
 
         protected override Size ArrangeOverride(Size finalSize) {
