@@ -80,7 +80,7 @@ namespace SolreDor.Commons.Containers.ViewStack
             }
 
             // Only the Completed handler of the old storyboard is removed here. Assigning null
-            // will throw on the next line, because the handler is attached without a null check.
+            // removes the shared effect.
             set
             {
                 if ( hideEffect != null )
@@ -88,7 +88,10 @@ namespace SolreDor.Commons.Containers.ViewStack
                     hideEffect.Completed -= new EventHandler( HideEffectCompleted );
                 }
                 hideEffect = value;
-                hideEffect.Completed += new EventHandler( HideEffectCompleted );
+                if ( hideEffect != null )
+                {
+                    hideEffect.Completed += new EventHandler( HideEffectCompleted );
+                }
             }
         }
         
@@ -109,7 +112,10 @@ namespace SolreDor.Commons.Containers.ViewStack
                     showEffect.Completed -= new EventHandler( ShowEffectCompleted );
                 }
                 showEffect = value;
-                showEffect.Completed += new EventHandler( ShowEffectCompleted );
+                if ( showEffect != null )
+                {
+                    showEffect.Completed += new EventHandler( ShowEffectCompleted );
+                }
             }
         }
         
@@ -154,7 +160,12 @@ namespace SolreDor.Commons.Containers.ViewStack
                     // SetValue is used here rather than the SelectedChild setter, because the
                     // setter would write SelectedIndex again and re-enter this callback.
                     vs.SetValue(SelectedChildProperty, vs.Children[newIndex]);
-                    vs.BeginEffects( );
+                    // After a removal the old index may name no child any more, and then there
+                    // is nothing to hide.
+                    if ( vs.previouslySelected < vs.Children.Count )
+                    {
+                        vs.BeginEffects( );
+                    }
                 }
                 vs.NotifyPropertyChanged( "SelectedIndex" );
             }
@@ -193,13 +204,20 @@ namespace SolreDor.Commons.Containers.ViewStack
             ViewStack vs = d as ViewStack;
             if ( vs != null )
             {
+                // A binding or XAML attribute sets the value without the CLR setter, so the index
+                // follows the child here as well.
+                int ndx = vs.Children.IndexOf( e.NewValue as UIElement );
+                if ( ndx >= 0 )
+                {
+                    vs.SelectedIndex = ndx;
+                }
                 vs.NotifyPropertyChanged( "SelectedChild" );
             }
         }
 
         /// <summary>
-        /// This default list instance is shared by every ViewStack that never sets Transitions, so
-        /// anything added to it is seen by all of them.
+        /// The default list instance would be shared by every ViewStack, so the constructor gives
+        /// each one its own list.
         /// </summary>
         public static readonly DependencyProperty TransitionsProperty =
             DependencyProperty.Register( "Transitions", typeof( List<ViewStackTransitions> ), typeof( ViewStack ),
@@ -232,6 +250,7 @@ namespace SolreDor.Commons.Containers.ViewStack
             showEffect = null;
             currentHideEffect = null;
             currentShowEffect = null;
+            Transitions = new List<ViewStackTransitions>();
             // Child count and size are only checked in LayoutUpdated, so children added or removed
             // after construction are picked up on the next layout pass.
             LayoutUpdated += new EventHandler( ViewStackLayoutUpdated );
@@ -386,11 +405,16 @@ namespace SolreDor.Commons.Containers.ViewStack
             }
             else
             {
-                // With no matching transition, both shared effects are set, whichever direction
-                // was asked for. Their Completed handlers were attached once in the property
-                // setters.
-                this.currentHideEffect = this.hideEffect;
-                this.currentShowEffect = this.showEffect;
+                // With no matching transition, the shared effect of the direction asked for is
+                // set. Its Completed handler was attached once in the property setter.
+                if ( hideOrShow == ViewStackNavigationTypes.Hide || hideOrShow == ViewStackNavigationTypes.ReturnHide )
+                {
+                    this.currentHideEffect = this.hideEffect;
+                }
+                else
+                {
+                    this.currentShowEffect = this.showEffect;
+                }
             }
         }
         
@@ -491,13 +515,13 @@ namespace SolreDor.Commons.Containers.ViewStack
                         // taken as selected without running any effect.
                         SetValue(SelectedChildProperty, Children[SelectedIndex]);
                     }
-                    else if ( !Children.Contains( SelectedChild ) )
+                    else if ( Children.IndexOf( SelectedChild ) != SelectedIndex )
                     {
                         // If the selected child was removed, the selection falls back to the first
-                        // child. This runs effects through SelectedIndexChanged unless the index
-                        // is already 0.
+                        // child; if it moved, the index follows it. This runs effects through
+                        // SelectedIndexChanged unless the index is unchanged.
                         previouslySelected = 0;
-                        SelectedIndex = 0;
+                        SelectedIndex = Math.Max( Children.IndexOf( SelectedChild ), 0 );
                     }
 
                     ResizeAndHideChildren();

@@ -12,7 +12,7 @@ namespace SolreDor.Commons.Containers.ViewStack {
 		public int ScreenWidth { 
 			get {
 				if (Application.Current.Host.IsLoaded)
-					return int.Parse(Application.Current.Host.Content.ActualWidth.ToString());
+					return (int)Application.Current.Host.Content.ActualWidth;
 				else
 					return 800;
 			}		

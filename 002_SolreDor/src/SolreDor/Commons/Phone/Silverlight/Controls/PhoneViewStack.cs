@@ -55,6 +55,10 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
             {
                 PhoneApplicationFrame root = ( PhoneApplicationFrame)Application.Current.RootVisual;
                 PhoneApplicationPage container = this.GetParent<PhoneApplicationPage>( );
+                // Loaded comes again each time the page is shown, so the handlers are removed
+                // before they are added, to be there once.
+                container.BackKeyPress -= new System.EventHandler<System.ComponentModel.CancelEventArgs>(container_BackKeyPress);
+                container.OrientationChanged -= new System.EventHandler<Microsoft.Phone.Controls.OrientationChangedEventArgs>(container_OrientationChanged);
                 container.BackKeyPress += new System.EventHandler<System.ComponentModel.CancelEventArgs>(container_BackKeyPress);
                 container.OrientationChanged += new System.EventHandler<Microsoft.Phone.Controls.OrientationChangedEventArgs>(container_OrientationChanged);
             }
