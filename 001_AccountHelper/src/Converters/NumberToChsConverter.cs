@@ -12,7 +12,7 @@ namespace AccountHelper.Converters
         {
             // The cast is an unboxing, so the bound value must be a boxed double; an int, decimal
             // or null throws here.
-            return AccountHelper.Common.MoneyHelper.CmycurD((double)value);
+            return AccountHelper.Common.MoneyHelper.ToChineseCurrency((double)value);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
