@@ -57,9 +57,8 @@ namespace AccountHelper.View
             //如果是从菜单传回值判断
             if (null != MvvmViewModelLocator.Instance.MainVM.MenuList)
             {
-                // Despite the name, this replays the entry animation of the tiles whenever the
-                // menu exists.
-                RunExitAnimation();
+                // Replays the entry animation of the tiles whenever the menu exists.
+                RunEnterAnimation();
             }
             //判断是否是新建数据返回
             if (null != MvvmViewModelLocator.Instance.NewChargeVM.money)
@@ -71,7 +70,7 @@ namespace AccountHelper.View
             base.OnNavigatedTo(e);
         }
 
-        private void RunExitAnimation()
+        private void RunEnterAnimation()
         {
             var itemsSource = tilesControl.ItemsSource;
             // Clearing and resetting ItemsSource recreates the tiles so the animation starts from

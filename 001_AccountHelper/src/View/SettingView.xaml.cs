@@ -18,20 +18,20 @@ namespace AccountHelper.View
         }
 
         /// <summary>
-        /// Despite the name, set true after the first selection change, which comes from the
-        /// initial binding and must not animate.
+        /// Set true after the first selection change, which comes from the initial binding and
+        /// must not animate.
         /// 未保存背景时初始绑定不改变选择，故一开始即为 true，用户的第一次选择也做动画。
         /// </summary>
-        private bool _firstRun = MvvmViewModelLocator.Instance.SettingVM.UserDataSettings.SelectedBackgroundImage == null;
+        private bool _animateSelection = MvvmViewModelLocator.Instance.SettingVM.UserDataSettings.SelectedBackgroundImage == null;
         private void ListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (_firstRun)
+            if (_animateSelection)
             {
                 ImageChanged();
             }
             else
             {
-                _firstRun = true;
+                _animateSelection = true;
             }
         }
 
