@@ -43,7 +43,7 @@ namespace AccountHelper
             UserSettings us = PersistHelper.LoadObjectFromStorage<UserSettings>();
             // The language is a separate stored setting, read independently of the UserSettings
             // loaded above.
-            string language = PersistHelper.LoadSetttingFromStorage<string>("language");
+            string language = PersistHelper.LoadSettingFromStorage<string>("language");
             if (string.IsNullOrEmpty(language))
             {
                 // Default culture on first launch, stored so later launches read the same value.

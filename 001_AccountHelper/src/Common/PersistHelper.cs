@@ -64,7 +64,7 @@ namespace AccountHelper.Common
         /// <summary>
         /// 从应用设置中读取值，键不存在时返回 default(T)
         /// </summary>
-        public static T LoadSetttingFromStorage<T>(string key)
+        public static T LoadSettingFromStorage<T>(string key)
         {
             T value;
             if (IsolatedStorageSettings.ApplicationSettings.TryGetValue<T>(key, out value))
