@@ -115,14 +115,14 @@ namespace AccountHelper.ViewModel
 
         private void UpdateBackgroundImage()
         {
-            Color cv = (Color)Application.Current.Resources["PhoneForegroundColor"];
+            Color foregroundColor = (Color)Application.Current.Resources["PhoneForegroundColor"];
 
             string selectImage = UserDataSettings.SelectedBackgroundImage;
-            ImageBrush bgImageB = new ImageBrush();
-            bgImageB.ImageSource = new BitmapImage( new Uri(selectImage, UriKind.RelativeOrAbsolute));
+            ImageBrush backgroundBrush = new ImageBrush();
+            backgroundBrush.ImageSource = new BitmapImage( new Uri(selectImage, UriKind.RelativeOrAbsolute));
             // "#DE000000" is the foreground of the light theme; a dark text colour means a light
             // background, so the image is kept fainter there.
-            if (cv.ToString() == "#DE000000")
+            if (foregroundColor.ToString() == "#DE000000")
             {
                 BackgroundOpacity = 0.3;
             }
@@ -132,8 +132,8 @@ namespace AccountHelper.ViewModel
             }
             // The opacity field is set before the brush is built so both read the same value;
             // neither property raises change notification.
-            bgImageB.Opacity = BackgroundOpacity;
-            BackgroundImageBrush = bgImageB;
+            backgroundBrush.Opacity = BackgroundOpacity;
+            BackgroundImageBrush = backgroundBrush;
         }
     }
 }
