@@ -30,8 +30,7 @@ namespace AccountHelper.Common
             }
 
             //检查表格是否存在
-            isDBExist =  (db.Table<Money>()==null);
-            if (isDBExist)
+            if (db.Table<Money>() == null)
             {
                 //创建表
                 db.CreateTable<Money>();
