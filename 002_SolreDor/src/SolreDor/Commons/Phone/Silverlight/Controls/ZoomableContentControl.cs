@@ -210,7 +210,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
                 // Inertia deltas apply only while this flag is false. A new ManipulationStarted
                 // sets it again, which stops a running inertia from moving content under a new
                 // touch.
-                _killiniteria = false;
+                _killInertia = false;
                 _manager = new InertiaManager(e);
                 _manager.ManipulationInertiaDelta += manager_ManipulationInertiaDelta;
                 _manager.ManipulationInertiaCompleted += manager_ManipulationInertiaCompleted;
@@ -225,11 +225,11 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
 
         void manager_ManipulationInertiaCompleted(object sender, ManipulationInertiaCompletedEventArgs e)
         {
-            _killiniteria = true;
+            _killInertia = true;
             ZoomBack();
         }
 
-        private bool _killiniteria = true;
+        private bool _killInertia = true;
 
         /// <summary>
         /// Inertia pans only while zoomed and not killed. In any other case it is completed at
@@ -237,7 +237,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
         /// </summary>
         void manager_ManipulationInertiaDelta(object sender, ManipulationInertiaDeltaEventArgs e)
         {
-            if (_zoomed && !_killiniteria)
+            if (_zoomed && !_killInertia)
             {
                 if (this.IsHandlePan)
                 {
@@ -342,7 +342,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
 
         void ZoomableImage_ManipulationStarted(object sender, ManipulationStartedEventArgs e)
         {
-            _killiniteria = true;
+            _killInertia = true;
 
             // A finished storyboard holds its end values over the local values that the gesture
             // writes, so the values shown are kept as local values and the storyboards stopped.
@@ -374,12 +374,12 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
                 // pinch deltas of 1.1 and 1.05 give 1.05.
                 var min = System.Math.Min(cx / _originalWidth, cy / _originalHeight);
 
-                double acty = _compositeTransform.ScaleX;
-                acty *= min;
+                double newScale = _compositeTransform.ScaleX;
+                newScale *= min;
 
                 // A step is applied only if the resulting scale stays above 1, so pinching never
                 // shrinks the content to 1 or below. The scale center follows the gesture origin.
-                if (acty > 1)
+                if (newScale > 1)
                 {
                     if (e.DeltaManipulation.Scale.X != 0)
                     {
