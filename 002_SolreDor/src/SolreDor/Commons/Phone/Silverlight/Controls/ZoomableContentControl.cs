@@ -35,7 +35,6 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
 
         private static void IsHandlePanChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var sender = (ZoomableContentControl)d;
         }
 
 
@@ -58,7 +57,6 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
 
         private static void IsHandleZoomChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var sender = (ZoomableContentControl)d;
         }
 
         public ZoomableContentControl()
@@ -92,7 +90,6 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
             if (_lastTap != DateTime.MinValue && timeSpan.TotalMilliseconds <= 400)
             {
 
-                var p = e.GetPosition(this);
                 ZoomToPoint(e.GetPosition(this));
             }
 
