@@ -131,7 +131,7 @@ namespace SolreDor.Commons.Containers.ViewStack
         {
             get
             {
-                return (int)this.GetValue( SelectedIndexProperty );
+                return (int)GetValue( SelectedIndexProperty );
             }
             set
             {
@@ -286,13 +286,13 @@ namespace SolreDor.Commons.Containers.ViewStack
             // index uses the forward ones.
             if ( previouslySelected > SelectedIndex )
             {
-                ConnectAnimation( this.Children[previouslySelected] as FrameworkElement, ViewStackNavigationTypes.ReturnHide );
-                ConnectAnimation( this.Children[SelectedIndex] as FrameworkElement, ViewStackNavigationTypes.ReturnShow );
+                ConnectAnimation( Children[previouslySelected] as FrameworkElement, ViewStackNavigationTypes.ReturnHide );
+                ConnectAnimation( Children[SelectedIndex] as FrameworkElement, ViewStackNavigationTypes.ReturnShow );
             }
             else
             {
-                ConnectAnimation( this.Children[previouslySelected] as FrameworkElement, ViewStackNavigationTypes.Hide );
-                ConnectAnimation( this.Children[SelectedIndex] as FrameworkElement, ViewStackNavigationTypes.Show );
+                ConnectAnimation( Children[previouslySelected] as FrameworkElement, ViewStackNavigationTypes.Hide );
+                ConnectAnimation( Children[SelectedIndex] as FrameworkElement, ViewStackNavigationTypes.Show );
             }
                         
             //Begin effects
@@ -369,23 +369,23 @@ namespace SolreDor.Commons.Containers.ViewStack
                 Storyboard sbAnimation = null;
                 if ( hideOrShow == ViewStackNavigationTypes.Hide )
                 {
-                    this.currentHideEffect = sbAnimation = transition.HideEffect;
+                    currentHideEffect = sbAnimation = transition.HideEffect;
                     currentHideEffect.Completed += new EventHandler( HideEffectCompleted );
                 }
                 else if ( hideOrShow == ViewStackNavigationTypes.Show )
                 {
-                    this.currentShowEffect = sbAnimation = transition.ShowEffect;
+                    currentShowEffect = sbAnimation = transition.ShowEffect;
                     currentShowEffect.Completed += new EventHandler( ShowEffectCompleted );
                 }
                 else if ( hideOrShow == ViewStackNavigationTypes.ReturnHide )
                 {
                     if ( transition.HideEffectReturn != null )
                     {
-                        this.currentHideEffect = sbAnimation = transition.HideEffectReturn;
+                        currentHideEffect = sbAnimation = transition.HideEffectReturn;
                     }
                     else
                     {
-                        this.currentHideEffect = sbAnimation = transition.HideEffect;
+                        currentHideEffect = sbAnimation = transition.HideEffect;
                     }
                     currentHideEffect.Completed += new EventHandler( HideEffectCompleted );
                 }
@@ -393,11 +393,11 @@ namespace SolreDor.Commons.Containers.ViewStack
                 {
                     if ( transition.ShowEffectReturn != null )
                     {
-                        this.currentShowEffect = sbAnimation = transition.ShowEffectReturn;
+                        currentShowEffect = sbAnimation = transition.ShowEffectReturn;
                     }
                     else
                     {
-                        this.currentShowEffect = sbAnimation = transition.ShowEffect;
+                        currentShowEffect = sbAnimation = transition.ShowEffect;
                     }
                     currentShowEffect.Completed += new EventHandler( ShowEffectCompleted );
                 }
@@ -409,11 +409,11 @@ namespace SolreDor.Commons.Containers.ViewStack
                 // set. Its Completed handler was attached once in the property setter.
                 if ( hideOrShow == ViewStackNavigationTypes.Hide || hideOrShow == ViewStackNavigationTypes.ReturnHide )
                 {
-                    this.currentHideEffect = this.hideEffect;
+                    currentHideEffect = hideEffect;
                 }
                 else
                 {
-                    this.currentShowEffect = this.showEffect;
+                    currentShowEffect = showEffect;
                 }
             }
         }
