@@ -312,7 +312,7 @@ namespace SolreDor.Commons.Containers.ViewStack
          **********************************/
         private void SetAnimationTargets(Storyboard storyBoard, FrameworkElement animationTarget, ViewStackTransitions transition)
         {
-            if ( animationTarget != null && ( animationTarget != null ) )
+            if ( animationTarget != null )
             {
                 foreach ( Timeline tl in storyBoard.Children )
                 {
