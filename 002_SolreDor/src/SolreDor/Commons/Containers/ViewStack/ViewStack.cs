@@ -131,7 +131,7 @@ namespace SolreDor.Commons.Containers.ViewStack
         {
             get
             {
-                return (int)GetValue( SelectedIndexProperty );
+                return (int)this.GetValue( SelectedIndexProperty );
             }
             set
             {
@@ -286,13 +286,13 @@ namespace SolreDor.Commons.Containers.ViewStack
             // index uses the forward ones.
             if ( previouslySelected > SelectedIndex )
             {
-                ConnectAnimation( Children[previouslySelected] as FrameworkElement, ViewStackNavigationTypes.ReturnHide );
-                ConnectAnimation( Children[SelectedIndex] as FrameworkElement, ViewStackNavigationTypes.ReturnShow );
+                ConnectAnimation( this.Children[previouslySelected] as FrameworkElement, ViewStackNavigationTypes.ReturnHide );
+                ConnectAnimation( this.Children[SelectedIndex] as FrameworkElement, ViewStackNavigationTypes.ReturnShow );
             }
             else
             {
-                ConnectAnimation( Children[previouslySelected] as FrameworkElement, ViewStackNavigationTypes.Hide );
-                ConnectAnimation( Children[SelectedIndex] as FrameworkElement, ViewStackNavigationTypes.Show );
+                ConnectAnimation( this.Children[previouslySelected] as FrameworkElement, ViewStackNavigationTypes.Hide );
+                ConnectAnimation( this.Children[SelectedIndex] as FrameworkElement, ViewStackNavigationTypes.Show );
             }
                         
             //Begin effects
@@ -369,23 +369,23 @@ namespace SolreDor.Commons.Containers.ViewStack
                 Storyboard sbAnimation = null;
                 if ( hideOrShow == ViewStackNavigationTypes.Hide )
                 {
-                    currentHideEffect = sbAnimation = transition.HideEffect;
+                    this.currentHideEffect = sbAnimation = transition.HideEffect;
                     currentHideEffect.Completed += new EventHandler( HideEffectCompleted );
                 }
                 else if ( hideOrShow == ViewStackNavigationTypes.Show )
                 {
-                    currentShowEffect = sbAnimation = transition.ShowEffect;
+                    this.currentShowEffect = sbAnimation = transition.ShowEffect;
                     currentShowEffect.Completed += new EventHandler( ShowEffectCompleted );
                 }
                 else if ( hideOrShow == ViewStackNavigationTypes.ReturnHide )
                 {
                     if ( transition.HideEffectReturn != null )
                     {
-                        currentHideEffect = sbAnimation = transition.HideEffectReturn;
+                        this.currentHideEffect = sbAnimation = transition.HideEffectReturn;
                     }
                     else
                     {
-                        currentHideEffect = sbAnimation = transition.HideEffect;
+                        this.currentHideEffect = sbAnimation = transition.HideEffect;
                     }
                     currentHideEffect.Completed += new EventHandler( HideEffectCompleted );
                 }
@@ -393,11 +393,11 @@ namespace SolreDor.Commons.Containers.ViewStack
                 {
                     if ( transition.ShowEffectReturn != null )
                     {
-                        currentShowEffect = sbAnimation = transition.ShowEffectReturn;
+                        this.currentShowEffect = sbAnimation = transition.ShowEffectReturn;
                     }
                     else
                     {
-                        currentShowEffect = sbAnimation = transition.ShowEffect;
+                        this.currentShowEffect = sbAnimation = transition.ShowEffect;
                     }
                     currentShowEffect.Completed += new EventHandler( ShowEffectCompleted );
                 }
@@ -409,11 +409,11 @@ namespace SolreDor.Commons.Containers.ViewStack
                 // set. Its Completed handler was attached once in the property setter.
                 if ( hideOrShow == ViewStackNavigationTypes.Hide || hideOrShow == ViewStackNavigationTypes.ReturnHide )
                 {
-                    currentHideEffect = hideEffect;
+                    this.currentHideEffect = this.hideEffect;
                 }
                 else
                 {
-                    currentShowEffect = showEffect;
+                    this.currentShowEffect = this.showEffect;
                 }
             }
         }
