@@ -173,7 +173,7 @@ namespace SolreDor.Commons.Containers.ViewStack
 
         /********************************************************
          * Second way to link the view to a specific component
-         * (button, list, tiamfry) by not using an index and directly
+         * (button, list, ...) by not using an index and directly
          * binding to the component in questions.
          ********************************************************/
         public static readonly DependencyProperty SelectedChildProperty = 
