@@ -17,12 +17,12 @@ namespace SolreDor.Commons.Phone.Silverlight.Commands {
 													OnSetCommandCallback));
 
 
-		public static void SetCommand(TextBox writer, ICommand command) {
-			writer.SetValue(CommandProperty, command);
+		public static void SetCommand(TextBox textBox, ICommand command) {
+			textBox.SetValue(CommandProperty, command);
 		}
 
-		public static ICommand GetCommand(TextBox writer) {
-			return writer.GetValue(CommandProperty) as ICommand;
+		public static ICommand GetCommand(TextBox textBox) {
+			return textBox.GetValue(CommandProperty) as ICommand;
 		}
 
 		public static readonly DependencyProperty CommandParameterProperty =
@@ -73,20 +73,20 @@ namespace SolreDor.Commons.Phone.Silverlight.Commands {
 		/// Stores the behavior on each TextBox so its TextChanged handler is attached only once.
 		/// </summary>
 		static readonly DependencyProperty
-			SelectionChangedCommandBehaviorProperty =
+			TextChangedCommandBehaviorProperty =
 				DependencyProperty.RegisterAttached("TextChangedCommandBehavior",
 													typeof(TextBoxTextChanged),
 													typeof(TextBoxText),
 													null);
 
-		static TextBoxTextChanged GetOrCreateBehavior(TextBox writer) {
+		static TextBoxTextChanged GetOrCreateBehavior(TextBox textBox) {
 			var behavior =
-				writer.GetValue(SelectionChangedCommandBehaviorProperty)
+				textBox.GetValue(TextChangedCommandBehaviorProperty)
 					as TextBoxTextChanged;
 
 			if (behavior == null) {
-				behavior = new TextBoxTextChanged(writer);
-				writer.SetValue(SelectionChangedCommandBehaviorProperty,
+				behavior = new TextBoxTextChanged(textBox);
+				textBox.SetValue(TextChangedCommandBehaviorProperty,
 								behavior);
 			}
 
