@@ -23,51 +23,51 @@ namespace SolreDor.Tango
         {
             Type cType = this.GetType();                     
                 
-            PropertyInfo[] pi = cType.GetProperties();
+            PropertyInfo[] properties = cType.GetProperties();
             // A class-level BindAttribute tracks every public property whose type is public.
             // Without it, only properties marked with BindAttribute are tracked.
             Boolean bclass = cType.GetCustomAttributes(typeof(BindAttribute), false).Length > 0;
               
-            foreach (PropertyInfo attr in pi)
+            foreach (PropertyInfo property in properties)
             {
 
-                object[] o = attr.GetCustomAttributes(typeof(BindAttribute), false);
-                if (o.Length > 0 || (bclass == true && attr.PropertyType.IsPublic == true))
+                object[] attributes = property.GetCustomAttributes(typeof(BindAttribute), false);
+                if (attributes.Length > 0 || (bclass == true && property.PropertyType.IsPublic == true))
                 {
-                    Type uType = Nullable.GetUnderlyingType(attr.PropertyType);
+                    Type uType = Nullable.GetUnderlyingType(property.PropertyType);
 
                     // Reference and Nullable types start as null. Plain value types start at a
                     // boxed default, for example 0 for int.
-                    if (!attr.PropertyType.IsValueType || uType!=null)
+                    if (!property.PropertyType.IsValueType || uType!=null)
                     {
-                        ChangeProperties.Add(attr.Name, null);
+                        ChangeProperties.Add(property.Name, null);
                         // Initialize applies only when the property itself carries BindAttribute,
                         // not when it is tracked through the class attribute.
-                        if (o.Length > 0 && ((BindAttribute)o[0]).Initialize == true)
+                        if (attributes.Length > 0 && ((BindAttribute)attributes[0]).Initialize == true)
                         {
                             // Strings start as "". Classes with a public parameterless constructor
                             // get a new instance. Nullable types get their underlying default, for
                             // example 0 for int?. Other types stay null.
-                            if (attr.PropertyType.Equals(typeof(String)))
+                            if (property.PropertyType.Equals(typeof(String)))
                             {
-                                Set(attr.Name, "");
+                                Set(property.Name, "");
                             }
-                            else if (!attr.PropertyType.IsValueType &&
-                                     attr.PropertyType.IsAbstract == false &&
-                                     attr.PropertyType.GetConstructor(Type.EmptyTypes) != null)
+                            else if (!property.PropertyType.IsValueType &&
+                                     property.PropertyType.IsAbstract == false &&
+                                     property.PropertyType.GetConstructor(Type.EmptyTypes) != null)
                             {
-                                Set(attr.Name, Activator.CreateInstance(attr.PropertyType));
+                                Set(property.Name, Activator.CreateInstance(property.PropertyType));
                             }
                             else if (uType != null)
                             {
                                 //Nullable type..
-                                Set(attr.Name, Activator.CreateInstance(uType));
+                                Set(property.Name, Activator.CreateInstance(uType));
                             }
                         }
                     }
                     else
                     {
-                        ChangeProperties.Add(attr.Name, Activator.CreateInstance(attr.PropertyType));
+                        ChangeProperties.Add(property.Name, Activator.CreateInstance(property.PropertyType));
                     }
                 }
             }
@@ -79,16 +79,16 @@ namespace SolreDor.Tango
                 MethodInfo[] ms = cType.GetMethods();
                 foreach (MethodInfo mi in ms)
                 {
-                    Object[] o = mi.GetCustomAttributes(typeof(BindCallBackAttribute), false);
-                    if (o.Length > 0 )
+                    Object[] attributes = mi.GetCustomAttributes(typeof(BindCallBackAttribute), false);
+                    if (attributes.Length > 0 )
                     {
                         // Only one callback per property name is allowed; a second one throws
                         // during construction.
-                        if (ChangeCallbacks.ContainsKey(((BindCallBackAttribute)o[0]).PropertyName))
+                        if (ChangeCallbacks.ContainsKey(((BindCallBackAttribute)attributes[0]).PropertyName))
                         {
                             throw (new Exception("One one call back per property"));
                         }
-                        ChangeCallbacks.Add(((BindCallBackAttribute)o[0]).PropertyName,mi);
+                        ChangeCallbacks.Add(((BindCallBackAttribute)attributes[0]).PropertyName,mi);
                     }
                 }
             }

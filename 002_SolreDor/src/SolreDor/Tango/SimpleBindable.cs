@@ -17,20 +17,20 @@ namespace SolreDor.Tango {
         public event DetailedPropertyChangedEventHandler DetailedPropertyChanged;
 
         public SimpleBindable() {
-            var t = this.GetType();
-            var p = t.GetProperties();
+            var type = this.GetType();
+            var properties = type.GetProperties();
 
-            foreach(var x in p) {
-                var l = x.GetCustomAttributes(typeof(BindableAttribute),false);
+            foreach(var property in properties) {
+                var attributes = property.GetCustomAttributes(typeof(BindableAttribute),false);
 
-                if(l.Length > 0) {
-                    ChangeProperties.Add(x.Name,null);
+                if(attributes.Length > 0) {
+                    ChangeProperties.Add(property.Name,null);
 
-                    if(((BindableAttribute)l[0]).Initialize) {
+                    if(((BindableAttribute)attributes[0]).Initialize) {
                         // Initialize stores a fresh instance of the property type, which needs a
                         // public parameterless constructor. Handlers cannot have subscribed yet,
                         // so this raises nothing.
-                        this.Set(Activator.CreateInstance(x.PropertyType),x.Name);
+                        this.Set(Activator.CreateInstance(property.PropertyType),property.Name);
                     }
 
                 }
@@ -42,17 +42,17 @@ namespace SolreDor.Tango {
             var prop = PropertyChanged;
             var dprop = DetailedPropertyChanged;
             // A name not registered in the constructor throws KeyNotFoundException.
-            object o = ChangeProperties[propertyName];
+            object oldValue = ChangeProperties[propertyName];
 
             // Compares values, so setting the same number or an equal string again counts as no
             // change.
-            if(!Equals(o, value)) {
+            if(!Equals(oldValue, value)) {
                 ChangeProperties[propertyName] = value;
                 if(prop != null) {
                     prop(this, new PropertyChangedEventArgs(propertyName));
                 }
                 if(dprop!=null) {
-                    dprop(this, new DetailedPropertyChangedEventArgs(propertyName,o,value));
+                    dprop(this, new DetailedPropertyChangedEventArgs(propertyName,oldValue,value));
                 }
             }
         }
