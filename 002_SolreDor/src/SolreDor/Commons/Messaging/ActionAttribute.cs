@@ -9,9 +9,9 @@ namespace SolreDor.Commons.Messaging
     {
         public String Action { get; set; }       
         
-        public ActionAttribute(String a)
+        public ActionAttribute(String action)
         {
-            Action = a;
+            Action = action;
         }
     }
 }

@@ -10,10 +10,10 @@ namespace SolreDor.Commons.Messaging
         public string Action { get; set; }
         public object Content { get; set; }
 
-        public WelbelixEventArgs(string a, object c)
+        public WelbelixEventArgs(string action, object content)
         {
-            Action = a;
-            Content = c;
+            Action = action;
+            Content = content;
         }
 
         /// <summary>
