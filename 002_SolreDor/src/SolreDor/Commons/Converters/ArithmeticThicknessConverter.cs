@@ -44,18 +44,18 @@ namespace SolreDor.Commons.Converters
 
                     if (isLeft || isRight || isTop || isBottom || isAll)
                     {
-                        string goodEquals = null;
+                        string expression = null;
 
                         // The first segment the pattern fits is taken as the expression; with no
                         // such segment the result is null and no Thickness is produced.
-                        goodEquals = sides.FirstOrDefault(s => arithmeticRegex.Match(s).IsNotNull() && arithmeticRegex.Match(s).Groups.Count == 3);
+                        expression = sides.FirstOrDefault(s => arithmeticRegex.Match(s).IsNotNull() && arithmeticRegex.Match(s).Groups.Count == 3);
 
-                        if (!String.IsNullOrEmpty(goodEquals))
+                        if (!String.IsNullOrEmpty(expression))
                         {
                             ArithmeticConverter converter = new ArithmeticConverter();
                             // Example: value 10 with "all|*2" gives 20 on every side; adding
                             // "negative" gives -20.
-                            double number = (double)converter.Convert(value, targetType, goodEquals, culture);
+                            double number = (double)converter.Convert(value, targetType, expression, culture);
 
                             if (reverse)
                             {

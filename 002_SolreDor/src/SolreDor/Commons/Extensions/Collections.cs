@@ -17,9 +17,9 @@ namespace SolreDor.Commons.Extensions
                 throw new ArgumentNullException("collection");
             }
 
-            foreach (T i in collection)
+            foreach (T item in collection)
             {
-                oc.Add(i);
+                oc.Add(item);
             }
         }
     }

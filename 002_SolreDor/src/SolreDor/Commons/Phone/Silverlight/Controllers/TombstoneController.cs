@@ -80,10 +80,10 @@ namespace SolreDor.Commons.Phone.Silverlight.Controllers {
 		}
 
 		public static Boolean TombstoneEnabled() {
-			int number = PhoneApplicationService.Current.State.Keys.Count;
+			int count = PhoneApplicationService.Current.State.Keys.Count;
 
 			// State that is empty, or that holds only "CurrentPage", counts as nothing to restore.
-			if (number == 0 || (number == 1 && PhoneApplicationService.Current.State.ContainsKey("CurrentPage")))
+			if (count == 0 || (count == 1 && PhoneApplicationService.Current.State.ContainsKey("CurrentPage")))
 				return false;
 			return true;
 		}
