@@ -174,7 +174,7 @@ namespace SolreDor.Commons
                 {
                     // When nothing matches below, ret holds a null or non-T value; the final
                     // as-cast turns that into null.
-                    ret = (DependencyObject)GetChild<T>(ret);
+                    ret = GetChild<T>(ret);
                     if ((ret != null) &&
                         (ret.GetType() == typeof(T)))
                     {

@@ -17,7 +17,7 @@ namespace System.Windows.Media
             // parse as a signed 32-bit value, so any alpha of 0x80 or more gives a negative
             // result.
             string strColor = c.ToString().TrimStart(new char[] { '#' });
-            int argb = Int32.Parse(strColor.ToString(), NumberStyles.HexNumber);
+            int argb = Int32.Parse(strColor, NumberStyles.HexNumber);
             return argb;
         }
         /// <summary>

@@ -100,7 +100,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controllers {
 
 		public static Object GetObject(String key) {
 			if (TombstoneEnabled() && PhoneApplicationService.Current.State.ContainsKey(key))
-				return (Object)PhoneApplicationService.Current.State[key];
+				return PhoneApplicationService.Current.State[key];
 			else
 				return null;
 
