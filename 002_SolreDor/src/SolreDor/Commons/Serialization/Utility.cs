@@ -20,8 +20,7 @@ namespace SolreDor.Commons.Serialization
         public static objecttype ToObject<objecttype>(string xml)
         {
 
-            System.Xml.Serialization.XmlSerializer xmlser = new System.Xml.Serialization.XmlSerializer(typeof(object));
-            xmlser = new System.Xml.Serialization.XmlSerializer(typeof(objecttype));
+            System.Xml.Serialization.XmlSerializer xmlser = new System.Xml.Serialization.XmlSerializer(typeof(objecttype));
             string cleanXml = xml;
             // Input whose first character is not '<' is trimmed to the span from the first '<' to
             // the last '>'. An empty string throws here because Substring needs one character.
@@ -57,8 +56,7 @@ namespace SolreDor.Commons.Serialization
         /// <param name="obj">The obj.</param>
         public static string ToXml<objecttype>(objecttype obj)
         {
-            System.Xml.Serialization.XmlSerializer xmlser = new System.Xml.Serialization.XmlSerializer(typeof(object));
-            xmlser = new System.Xml.Serialization.XmlSerializer(typeof(objecttype));
+            System.Xml.Serialization.XmlSerializer xmlser = new System.Xml.Serialization.XmlSerializer(typeof(objecttype));
 
             MemoryStream mem = new MemoryStream();
 
