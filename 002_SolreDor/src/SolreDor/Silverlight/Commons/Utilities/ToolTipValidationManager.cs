@@ -53,7 +53,7 @@ namespace SolreDor.Silverlight.Commons.Utilities
                 {
                     ErrorControl ec = new ErrorControl(a as Control);
                     ecs.Add(ec);
-                    ((FrameworkElement)ec.Control).BindingValidationError += 
+                    ec.Control.BindingValidationError += 
                         delegate(object s, ValidationErrorEventArgs e)
                     {
                         // Removed closes the tip. Any other action opens it and restarts the

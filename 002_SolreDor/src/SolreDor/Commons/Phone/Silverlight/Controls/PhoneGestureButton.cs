@@ -104,7 +104,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
         {
             get
             {
-                return (object)GetValue(HoldTapCommandParamaeterroperty);
+                return GetValue(HoldTapCommandParamaeterroperty);
             }
             set
             {
@@ -430,7 +430,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
             if (p.Action == System.Windows.Input.TouchAction.Down)
             {
                 Touch.FrameReported -= Touch_FrameReported;
-                List<UIElement> elementsHit = (List<UIElement>)VisualTreeHelper.FindElementsInHostCoordinates(p.Position, (UIElement)_popup);
+                List<UIElement> elementsHit = (List<UIElement>)VisualTreeHelper.FindElementsInHostCoordinates(p.Position, _popup);
                 if (elementsHit.Count == 0)
                 {
                     _currentBackStoryboard.Begin();
