@@ -35,7 +35,6 @@ namespace SolreDor.Silverlight.Commons.Utilities {
 				return null;
 			}
 			Array values = GetValues(enumType);
-			List<string> names = new List<string>();
 			foreach (Enum enumValue in values)
 			{
 				if (StringValueOf(enumValue).Equals(value))
