@@ -22,20 +22,20 @@ namespace SolreDor.Silverlight.Commons.Configuration
 
         private static void LoadConfigElementsFromXml(string resultXml)
         {
-            var xmlElement = XDocument.Parse(resultXml);
+            var xmlDocument = XDocument.Parse(resultXml);
             // Every Add element needs a Value attribute; without one the query throws when it
             // runs. A missing Key gives a null key, which the dictionary indexer rejects.
-            var q = from addElements in xmlElement.Descendants("AppSettings").Descendants("Add")
-                    select new AppSettings { Key = (string)addElements.Attribute("Key"), Value = addElements.Attribute("Value").Value };
+            var settings = from addElement in xmlDocument.Descendants("AppSettings").Descendants("Add")
+                           select new AppSettings { Key = (string)addElement.Attribute("Key"), Value = addElement.Attribute("Value").Value };
 
             // A new dictionary replaces the earlier settings on every load.
             _appSettings = new Dictionary<string, string>();
-            if (q.Count() > 0)
+            if (settings.Count() > 0)
             {
-                foreach (var e in q)
+                foreach (var setting in settings)
                 {
                     // Assigning through the indexer means a repeated Key keeps its last Value.
-                    _appSettings[e.Key] = e.Value;
+                    _appSettings[setting.Key] = setting.Value;
                 }
             }
 
