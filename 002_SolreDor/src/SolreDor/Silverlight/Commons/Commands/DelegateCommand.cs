@@ -10,7 +10,7 @@ namespace SolreDor.Silverlight.Commons.Commands {
         public DelegateCommand(Action<object> executeAction) {
             _executeAction = executeAction;
             // Without a predicate the command can always execute.
-            _canExecute = sender => true;
+            _canExecute = parameter => true;
         }
 
         public DelegateCommand() : this(parameter => { }) {
@@ -27,10 +27,10 @@ namespace SolreDor.Silverlight.Commons.Commands {
         /// the first true result raises the event.
         /// </summary>
         public bool CanExecute(object parameter) {
-            var temp = _canExecute(parameter);
+            var canExecute = _canExecute(parameter);
 
-            if(_canExecuteCache != temp) {
-                _canExecuteCache = temp;
+            if(_canExecuteCache != canExecute) {
+                _canExecuteCache = canExecute;
                 if(CanExecuteChanged != null) {
                     CanExecuteChanged(this, new EventArgs());
                 }
