@@ -47,11 +47,11 @@ namespace SolreDor.Silverlight.Commons.Utilities
             // The root is registered before the tree walk, so an exception during the walk leaves
             // it registered with a partial list.
             Instance.ErrorControls.Add(c, ecs);
-            foreach (var a in SolreDor.Commons.VisualTreeHelperExt.GetChildrenRecursive(parentOfControl))
+            foreach (var descendant in SolreDor.Commons.VisualTreeHelperExt.GetChildrenRecursive(parentOfControl))
             {
-                if (Ts.Contains(a.GetType()) && a != null)
+                if (Ts.Contains(descendant.GetType()) && descendant != null)
                 {
-                    ErrorControl ec = new ErrorControl(a as Control);
+                    ErrorControl ec = new ErrorControl(descendant as Control);
                     ecs.Add(ec);
                     ec.Control.BindingValidationError += 
                         delegate(object s, ValidationErrorEventArgs e)
