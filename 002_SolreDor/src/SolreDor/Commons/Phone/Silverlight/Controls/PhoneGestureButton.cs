@@ -237,8 +237,8 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
                 // visible while it animates away.
                 if (_topBackStoryboard != null && _bottomBackStoryboard != null)
                 {
-                    _topBackStoryboard.Completed += _topStoryboard_Completed;
-                    _bottomBackStoryboard.Completed += _bottomStoryboard_Completed;
+                    _topBackStoryboard.Completed += _topBackStoryboard_Completed;
+                    _bottomBackStoryboard.Completed += _bottomBackStoryboard_Completed;
                 }
 
                 if (_contentRegion != null)
@@ -249,12 +249,12 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
             }
         }
 
-        void _bottomStoryboard_Completed(object sender, EventArgs e)
+        void _bottomBackStoryboard_Completed(object sender, EventArgs e)
         {
             _popup.IsOpen = false;
         }
 
-        void _topStoryboard_Completed(object sender, EventArgs e)
+        void _topBackStoryboard_Completed(object sender, EventArgs e)
         {
             _popup.IsOpen = false;
         }
