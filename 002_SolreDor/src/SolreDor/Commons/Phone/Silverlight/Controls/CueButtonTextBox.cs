@@ -27,7 +27,7 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
             "CueText",
             typeof(string),
             typeof(CueButtonTextBox),
-            new PropertyMetadata(string.Empty, (PropertyChangedCallback)null));
+            new PropertyMetadata(string.Empty, null));
 
         private Rectangle _cueTextBackground;
 
@@ -40,35 +40,35 @@ namespace SolreDor.Commons.Phone.Silverlight.Controls
             "EllipsisLength",
             typeof(int),
             typeof(CueButtonTextBox),
-            new PropertyMetadata(0, (PropertyChangedCallback)null));
+            new PropertyMetadata(0, null));
 
         public static readonly DependencyProperty EllipsisDisplayForegroundProperty =
             DependencyProperty.Register(
             "EllipsisDisplayForeground",
             typeof(Brush),
             typeof(CueButtonTextBox),
-            new PropertyMetadata((PropertyChangedCallback)null));
+            new PropertyMetadata(null));
 
         public static readonly DependencyProperty CueTextForegroundProperty =
             DependencyProperty.Register(
             "CueTextForeground",
             typeof(Brush),
             typeof(CueButtonTextBox),
-            new PropertyMetadata((PropertyChangedCallback)null));
+            new PropertyMetadata(null));
 
         public static readonly DependencyProperty OpacityBackgroundWhenEmptyProperty =
             DependencyProperty.Register(
             "OpacityBackgroundWhenEmpty",
             typeof(double),
             typeof(CueButtonTextBox),
-            new PropertyMetadata(double.Parse("1"), (PropertyChangedCallback)null));
+            new PropertyMetadata(double.Parse("1"), null));
 
         public static readonly DependencyProperty CommandProperty =
             DependencyProperty.Register(
             "Command",
             typeof(ICommand),
             typeof(CueButtonTextBox),
-            new PropertyMetadata((PropertyChangedCallback)null));
+            new PropertyMetadata(null));
 
         #endregion Fields
 
